@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Awake is empty, so this component does nothing itself.
+/// </summary>
+public class DontDestroyOnLoad : MonoBehaviour {
+	void Awake () {
+	}
+}

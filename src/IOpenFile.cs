@@ -1,0 +1,8 @@
+/**
+* IOpenFile Interface.
+*/
+public interface IOpenFile
+{
+	void openFile(string filename);
+	int getErrorCode();
+}

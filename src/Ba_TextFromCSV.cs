@@ -52,7 +52,7 @@ public class Ba_TextFromCSV : MonoBehaviour
                 // Column 1 is the key and column 2+lang the text; the first entry for a key wins
                 // and later duplicates are only logged.
                 if (!loc_Texte.ContainsKey(key)) loc_Texte.Add(key, vals[2 + lang].Trim());
-                else Ba_Debug.Log(1, "doppelter loc Key " + key);
+                else Ba_Debug.Log(1, "doppelter loc Key " + key, null);
             }
         }
     }

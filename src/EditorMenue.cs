@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Utils;
-using MB_DragNDrop;
+using static MB_DragNDrop;
 using Enums;
 
 public class EditorMenue : MonoBehaviour, IMenue

@@ -4,8 +4,6 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Collections;
-using UnityEditor;
-using UnityEditorInternal;
 using UnityEngine;
 
 using Utils;

@@ -2,8 +2,6 @@ using System;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Linq;
 using System.Linq.Expressions;
-using UnityEditor;
-using UnityEditorInternal;
 using UnityEngine;
 
 using Utils;

@@ -7,7 +7,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
-using PresenterExtentions;
 
 
 public class PRES_Material  : WRAPPER_Material { 

@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using Utils;
 using Enums;
-using MB_DragNDrop;
+using static MB_DragNDrop;
 using System.Collections;
 
 /// <summary>

@@ -1,10 +1,7 @@
 using System.Collections;
 using UnityEngine;
-using EventHelpers;
 using System.Collections.Generic;
 using System;
-using Motion = PresenterActionObject.MotionObjectSing;
-using Description = PresenterActionObject.DescriptionObject;
 
 /// <summary>
 /// Prepares a loaded symbol's parts for the viewer and, on request, builds simplified box or cross

@@ -171,7 +171,7 @@ public class PresenterSymbolObject : APresenterSymbolObject
 				{
 					// At LOD > 0, a mesh already put on the mirror-on-ground layer, or one forced
 					// to mirror, keeps its layer.
-					if (maxMesh[i].layer != (int) Enums.Layers.MirrorOnGround && !presenterSymbolGeometry.forceMirror)
+					if (maxMesh[i].layer != (int) Enums.Layers.LOD_0_MirrorOnGround && !presenterSymbolGeometry.forceMirror)
 						combinedGO.Layer = Enums.Layers.LOD_0;
 				}
 				else
@@ -235,7 +235,7 @@ public class PresenterSymbolObject : APresenterSymbolObject
 					PO_Geo.symbolObject = this;
 					PO_Geo.instanceCount = i;
 					PO_Geo.isRayCollision = true;
-					go[i].layer = (int) Enums.Layers.Raycheck;
+					go[i].layer = (int) Enums.Layers.RayCollider;
 					go[i].renderer.enabled = false;
 					go[i].AddComponent<MeshCollider>().isTrigger = true;
 				}
@@ -309,7 +309,7 @@ public class PresenterSymbolObject : APresenterSymbolObject
 			if (mat != null)
 				meshGO.AddComponent<MeshRenderer>().sharedMaterial = mat;
 			if (mirrorOnGround[i])
-				meshGO.layer = (int) Enums.Layers.MirrorOnGround;
+				meshGO.layer = (int) Enums.Layers.LOD_0_MirrorOnGround;
 			meshObjects[i] = meshGO;
 		}
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using EventHelpers;
 
 class PresenterVPObject : APresenterSymbolObject
 {

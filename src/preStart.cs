@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using OptionsMenue;
+using static OptionsMenue;
 using Utils;
 
 public class preStart : MonoBehaviour {
@@ -15,7 +15,7 @@ public class preStart : MonoBehaviour {
 		
 		// A license file selects settings and splash from the data folder. Otherwise relative
 		// player files are used.
-		if(WebIO.File.Exists("presenter.license")) {
+		if(Utils.WebIO.File.Exists("presenter.license")) {
 			settings = new EditorOptionSettings(Application.dataPath+"/editorSettings.dat");
 			startimage = new PRES_Texture2D(Application.dataPath+"/splash.jpg", 512 ,PRES_Texture2D.ImageType.TEXTURE);
 		} else {

@@ -26,7 +26,7 @@ namespace Utils {
 
 		public MsgArgs1 () {}
 		
-		public MsgArgs1 (object[] _ret)  {
+		public MsgArgs1 (params object[] _ret)  {
 			ret=_ret;
 			}
 		

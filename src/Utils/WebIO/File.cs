@@ -8,7 +8,7 @@ namespace Utils.WebIO {
 	public static class File {
 		
 		public static bool Exists(string filename) {
-			return System.IO.File.Exists(filename);
+			return System.IO.File.Exists(System.IO.Path.GetFullPath(filename)); // full path: Mono maps backslashes of relative paths only when opening
 		}
 	}
 }

@@ -1,0 +1,18 @@
+using UnityEngine;
+using Xunit;
+
+public class StartTests
+{
+	[Fact]
+	public void StartLoadsLevelOneAndEndsInPlayerMode()
+	{
+		Harness.Run(() =>
+		{
+			Harness.StartPlayer();
+			Assert.Equal(1, Application.loadedLevel);
+			Assert.Equal(Ba_Register.RegisterResult.PLAYER, ValroNo.registerType);
+			Assert.IsType<PlayerMenue>(ValroNo.getMenueBeh());
+			Assert.Contains("open: presenterplayer.bin", Harness.Do("screen"));
+		});
+	}
+}

@@ -86,9 +86,10 @@ namespace UnityEngine
 			SendAll("Update");
 			RunCoroutines(false);
 			SendAll("LateUpdate");
-			foreach (Camera cam in Object.FindSceneObjectsOfType(typeof(Camera)).Cast<Camera>().Where(c => c.enabled).OrderBy(c => c.depth).ToArray())
+			foreach (Camera cam in Camera.allCameras.ToArray())
 			{
 				foreach (Behaviour b in Live(cam.gameObject)) Send(b, "OnPreRender");
+				if (cam.targetTexture == null) cam.Render();
 				foreach (Behaviour b in Live(cam.gameObject))
 					if (FindMethod(b.GetType(), "OnRenderImage") != null)
 					{
@@ -127,7 +128,7 @@ namespace UnityEngine
 		static void MouseMessages()
 		{
 			Collider hit = null;
-			foreach (Camera cam in Object.FindSceneObjectsOfType(typeof(Camera)).Cast<Camera>().Where(c => c.enabled).OrderByDescending(c => c.depth))
+			foreach (Camera cam in Enumerable.Reverse(Camera.allCameras))
 			{
 				if (cam.targetTexture != null || !cam.pixelRect.Contains(Input.mousePosition)) continue;
 				RaycastHit h;

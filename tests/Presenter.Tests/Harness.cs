@@ -29,7 +29,7 @@ public static class Harness
 		AppDomain d = AppDomain.CreateDomain(dir, null, AppDomain.CurrentDomain.SetupInformation);
 		d.SetData("dir", dir);
 		try { d.DoCallBack(body); }
-		finally { AppDomain.Unload(d); Directory.Delete(dir, true); }
+		finally { AppDomain.Unload(d); Directory.SetCurrentDirectory(Repo); Directory.Delete(dir, true); }
 	}
 	static void Copy(string from, string to)
 	{

@@ -47,12 +47,12 @@ public class PlayerLib : MonoBehaviour
         settings = utDataDir + "\\" + "playerSettings.dat";
 
 
+        if (!Directory.Exists(tempdir)) Directory.CreateDirectory(tempdir);
         File.Copy(utDataDir + "\\output_log.txt", tempdir + "\\output_log.txt", true);
         logfile = tempdir + "\\output_log.txt";
 
         prsFile = ApplicationStatus.LoadedFilename;
         toggle = _toggle;
-        if (!Directory.Exists(tempdir)) Directory.CreateDirectory(tempdir);
         filenameWithoutExt = Path.GetFileNameWithoutExtension(Ba_StringUtils.clearString(_filename));
 
 

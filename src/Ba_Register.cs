@@ -384,6 +384,7 @@ public class Ba_Register : MonoBehaviour
 		bw.Write(now.Ticks);
 		bw.Write(b); // ok or not okay
 		bw.Close();            
+		licFileInfo.Refresh(); // Mono's FileInfo keeps the state it read before Create
 		
 		licFileInfo.Attributes=FileAttributes.NotContentIndexed;
 		licFileInfo.LastAccessTime = now;

@@ -26,7 +26,9 @@ public static class Harness
 		string dir = Path.Combine(Path.GetTempPath(), "pres-" + Guid.NewGuid().ToString("N"));
 		Copy(Path.Combine(Repo, "player"), dir);
 		Environment.SetEnvironmentVariable("HOME", dir);
-		AppDomain d = AppDomain.CreateDomain(dir, null, AppDomain.CurrentDomain.SetupInformation);
+		AppDomainSetup setup = AppDomain.CurrentDomain.SetupInformation;
+		setup.ShadowCopyFiles = "false"; // the IP helper stand-in (libiphlpapi.so) is found beside Assembly-CSharp.dll only
+		AppDomain d = AppDomain.CreateDomain(dir, null, setup);
 		d.SetData("dir", dir);
 		try { d.DoCallBack(body); }
 		finally { AppDomain.Unload(d); Directory.SetCurrentDirectory(Repo); Directory.Delete(dir, true); }

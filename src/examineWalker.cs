@@ -1,7 +1,7 @@
 using System.Collections;
 using UnityEngine;
 
-[RequireComponent(typeof(CharacterController), typeof(Camera))]
+[RequireComponent(typeof(CharacterController))]
 public class ExamineWalker : MonoBehaviour, INavigation
 {
     public bool flyMode = true;

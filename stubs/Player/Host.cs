@@ -73,6 +73,11 @@ public static class Host
 		sun.transform.rotation = Quaternion.Euler(50, 30, 0);
 		new GameObject("Lights_day");
 		new GameObject("Lights_night");
+		// a lamp in each group (the scene was saved by day: the night lamp off)
+		new GameObject("Lamp_day", typeof(Light)).transform.parent = GameObject.Find("Lights_day").transform;
+		GameObject nightLamp = new GameObject("Lamp_night", typeof(Light));
+		nightLamp.transform.parent = GameObject.Find("Lights_night").transform;
+		nightLamp.active = false;
 		new GameObject("SymbolCollection");
 
 		// The editor's preview rig: an orthographic overlay camera away from the scene.

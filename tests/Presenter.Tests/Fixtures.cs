@@ -49,10 +49,10 @@ public static class Fixtures
 		return Path.Combine(dir, "Data/Symbole_3/symbole", symbol.Substring(0, u > 0 ? u : 1), symbol + ".unity3d");
 	}
 
-	/// <summary>A .prs row: symbol; fields 1-9; x; y; z; yaw; pitch; roll; field 16; field 17.</summary>
-	public static string Row(string symbol, float x, float y, float z, float yaw = 0, string fields1to9 = "1;1;1;0;0;0;0;0;0", float f16 = 0, int f17 = 0)
+	/// <summary>A .prs row: symbol; fields 1-9 (a turn matrix); x; y; z (z up); scale x, y, z; yaw; field 17 (the group).</summary>
+	public static string Row(string symbol, float x, float y, float z, float yaw = 0, int f17 = 0)
 	{
-		return symbol + ";" + fields1to9 + ";" + F(x) + ";" + F(y) + ";" + F(z) + ";" + F(yaw) + ";0;0;" + F(f16) + ";" + f17;
+		return symbol + ";1;0;0;0;0;1;0;-1;0;" + F(x) + ";" + F(y) + ";" + F(z) + ";1;1;1;" + F(yaw) + ";" + f17;
 	}
 	public static void Prs(string path, params string[] rows) { File.WriteAllText(path, string.Join("\r\n", rows) + "\r\n"); }
 }

@@ -12,12 +12,6 @@ public class PublishedScene : IDisposable
 {
 	public static readonly string Folder = Path.Combine(Path.GetTempPath(), "pres-published-" + Process.GetCurrentProcess().Id);
 
-	/// <summary>A .prs row: symbol at (x, y, z) (z up), unscaled, turned by yaw.</summary>
-	static string Row(string symbol, float x, float y, float z, float yaw)
-	{
-		return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0};1;0;0;0;0;1;0;-1;0;{1};{2};{3};1;1;1;{4};0", symbol, x, y, z, yaw);
-	}
-
 	public PublishedScene()
 	{
 		Harness.Run(() =>
@@ -28,8 +22,8 @@ public class PublishedScene : IDisposable
 			Fixtures.Bundle(Fixtures.SymbolPath(dir, "SC_HALLE"), Fixtures.Node("SC_HALLE", null, null, null,
 				Fixtures.Node("wall", Fixtures.BoxMesh("wall", 4, 2, 0.2f), new[] { "A-beton" })), Fixtures.Material("A-beton", "Presenter_3/Default", 0.5f, 0.5f, 0.5f));
 			Fixtures.Bundle(Fixtures.SymbolPath(dir, "viewpoint"), Fixtures.Node("viewpoint", null, null));
-			Fixtures.Prs(Path.Combine(dir, "scene.prs"), Row("Z_BOX", 2, 3, 0, 0), Row("Z_BOX", 6, 3, 0, 90),
-				Row("SC_HALLE", -5, -5, 0, 0), Row("viewpoint", -10, -20, 1, 30), Row("viewpoint", -30, -10, 1, 200));
+			Fixtures.Prs(Path.Combine(dir, "scene.prs"), Fixtures.Row("Z_BOX", 2, 3, 0, 0), Fixtures.Row("Z_BOX", 6, 3, 0, 90),
+				Fixtures.Row("SC_HALLE", -5, -5, 0, 0), Fixtures.Row("viewpoint", -10, -20, 1, 30), Fixtures.Row("viewpoint", -30, -10, 1, 200));
 			Harness.StartEditor();
 			ValroNo.getopenFileBeh().openFile(Path.Combine(dir, "scene.prs"));
 			Host.Frames(60);

@@ -120,6 +120,8 @@ public class PresObjectRow : MonoBehaviour {
 	private IPresRowable newItem(object imgFile) {
 		GameObject go = new GameObject("imgPlane", typeof(MeshFilter), typeof(MeshRenderer), typeof(MeshCollider));
 		PresImagePlane p = go.AddComponent<PresImagePlane>().INIT(this, imgFile);
+		// made at the world origin: parenting keeps that place, so it is moved into the row
+		p.transform.localPosition = Vector3.zero;
 		p.GetComponent<MB_DragNDrop>().Fkt = fkt;
 		items.Add(p);
 		return p;

@@ -92,7 +92,8 @@ public static class Host
 			Quad("EditPlane_" + i, prev, 0.5f + i * 0.3f, -0.85f, 1, 0.2f, 9, true);
 			Quad("ResetPlane_" + i, prev, 0.5f + i * 0.3f, -0.55f, 1, 0.2f, 9, true);
 		}
-		Quad("PreviewBlende_bgr", prev, 0, 0.8f, 1.5f, 0.4f, 20, true).transform.localScale = new Vector3(2.7f, 0.4f, 1);
+		// behind the image row on layer 9 (as the function planes): a hover that leaves an image hits it and hides imgPreview
+		Quad("PreviewBlende_bgr", prev, 0, 0.8f, 1.5f, 0.4f, 9, true).transform.localScale = new Vector3(2.7f, 0.4f, 1);
 		Quad("PreviewBlende_symb", prev, 5, 0, 1.5f, 0.4f, 20, true);
 		Quad("imgPreview", prev, 0, 0, 1.2f, 1, 9, false).renderer.enabled = false;
 		GameObject scale = new GameObject("ImgScale");

@@ -190,9 +190,10 @@ namespace UnityEngine
 		{
 			Vector3 pos = transform.position + motion;
 			float half = height / 2, oldFoot = transform.position.y + center.y - half, newFoot = pos.y + center.y - half;
-			// From a step above the higher of the old and new feet down to the new feet: a floor
-			// passed during the move or a step within reach is stood on.
-			float top = Math.Max(oldFoot, newFoot) + stepOffset;
+			// From a step above the higher of the old and new feet (or from the centre, when the feet
+			// are in the floor) down to the new feet: a floor passed during the move or a step within
+			// reach is stood on, and a controller sunk into a floor is pushed out, as in Unity.
+			float top = Math.Max(Math.Max(oldFoot, newFoot) + stepOffset, transform.position.y + center.y);
 			RaycastHit hit;
 			isGrounded = Physics.Cast(new Ray(new Vector3(pos.x, top, pos.z), Vector3.down), out hit, top - newFoot,
 				c => !c.isTrigger && c.gameObject != gameObject);

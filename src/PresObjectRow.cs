@@ -109,11 +109,11 @@ public class PresObjectRow : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Scrolls by dx, from the first item at the start to the last one there.
+	/// Scrolls by dx (world units, as the mouse moves), from the first item at the start to the last one there.
 	/// </summary>
 	public void translateX(float dx) {
 		Vector3 p = transform.localPosition;
-		p.x = Mathf.Clamp(p.x + dx, -length, 0);
+		p.x = Mathf.Clamp(p.x + dx / transform.parent.localScale.x, -length, 0);
 		transform.localPosition = p;
 	}
 

@@ -92,10 +92,15 @@ public static class Host
 			Quad("EditPlane_" + i, prev, 0.5f + i * 0.3f, -0.85f, 1, 0.2f, 9, true);
 			Quad("ResetPlane_" + i, prev, 0.5f + i * 0.3f, -0.55f, 1, 0.2f, 9, true);
 		}
-		// behind the image row on layer 9 (as the function planes): a hover that leaves an image hits it and hides imgPreview
-		Quad("PreviewBlende_bgr", prev, 0, 0.8f, 1.5f, 0.4f, 9, true).transform.localScale = new Vector3(2.7f, 0.4f, 1);
+		// the backdrop takes every press that misses the planes (top fifth: scrolling, elsewhere: none)
+		Quad("PreviewBlende_bgr", prev, 0, 0, 1.5f, 1, 20, true).transform.localScale = new Vector3(2.7f, 2, 1);
 		Quad("PreviewBlende_symb", prev, 5, 0, 1.5f, 0.4f, 20, true);
-		Quad("imgPreview", prev, 0, 0, 1.2f, 1, 9, false).renderer.enabled = false;
+		// the preview lies over the row, behind the backdrop: a hover (layer 9) that leaves an image hits it and hides
+		// it; its mesh is wide, as PresEditmode scales it to (ratio * 0.2, 1, 0.2)
+		GameObject preview = Quad("imgPreview", prev, 0, 0.8f, 1.6f, 1, 9, true);
+		preview.renderer.enabled = false;
+		preview.transform.localScale = new Vector3(0.2f, 1, 0.2f);
+		preview.GetComponent<MeshFilter>().sharedMesh.vertices = new[] { new Vector3(-6.75f, -0.2f, 0), new Vector3(6.75f, -0.2f, 0), new Vector3(6.75f, 0.2f, 0), new Vector3(-6.75f, 0.2f, 0) };
 		GameObject scale = new GameObject("ImgScale");
 		scale.transform.position = prev.transform.position + new Vector3(-1.2f, 0.8f, 1);
 		GameObject drag = new GameObject("DragCube");

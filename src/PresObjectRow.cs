@@ -16,6 +16,7 @@ public class PresObjectRow : MonoBehaviour {
 	private Functions fkt = Functions.SET_TEXTURE;
 	private List<IPresRowable> items = new List<IPresRowable>();
 	private float length = 0;
+	private int filling = 0;
 
 	public PresObjectRow INIT(ContentTypes type, string folder, GameObject scaleParent) {
 		this.type = type;
@@ -33,6 +34,7 @@ public class PresObjectRow : MonoBehaviour {
 	/// images go unless in use or read from a .bin.
 	/// </summary>
 	public IEnumerator createImgPlanes(string folder, bool subdir, Functions fkt) {
+		int run = ++filling;
 		this.folder = folder;
 		this.fkt = fkt;
 		List<string> files = new List<string>();
@@ -54,8 +56,9 @@ public class PresObjectRow : MonoBehaviour {
 		foreach (IPresRowable item in items)
 			item.getTransform().GetComponent<MB_DragNDrop>().Fkt = fkt;
 		layout();
-		// new images one a frame
+		// new images one a frame, until the row is filled again
 		foreach (string f in files) {
+			if (run != filling) yield break;
 			newItem(f);
 			layout();
 			yield return 0;

@@ -64,9 +64,10 @@ namespace UnityEngine
 		TexProp Tex(string n) { TexProp t; if (!textures.TryGetValue(n, out t)) textures[n] = t = new TexProp(); return t; }
 		public void SetTexture(string n, Texture t) { Tex(n).tex = t; }
 		public Texture GetTexture(string n) { TexProp t; return textures.TryGetValue(n, out t) ? t.tex : null; }
-		public void SetTextureOffset(string n, Vector2 v) { Tex(n).offset = v; }
+		/// <summary>Offset and scale of a texture property the material lacks are not kept (Unity: its shader lacks it).</summary>
+		public void SetTextureOffset(string n, Vector2 v) { TexProp t; if (textures.TryGetValue(n, out t)) t.offset = v; }
 		public Vector2 GetTextureOffset(string n) { TexProp t; return textures.TryGetValue(n, out t) ? t.offset : Vector2.zero; }
-		public void SetTextureScale(string n, Vector2 v) { Tex(n).scale = v; }
+		public void SetTextureScale(string n, Vector2 v) { TexProp t; if (textures.TryGetValue(n, out t)) t.scale = v; }
 		public Vector2 GetTextureScale(string n) { TexProp t; return textures.TryGetValue(n, out t) ? t.scale : Vector2.one; }
 		public bool HasProperty(string n) { return colors.ContainsKey(n) || floats.ContainsKey(n) || vectors.ContainsKey(n) || textures.ContainsKey(n); }
 		/// <summary>The tag's value, or "" when the material has none.</summary>

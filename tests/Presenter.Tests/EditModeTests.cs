@@ -88,7 +88,7 @@ public class EditModeTests
 			Assert.True(preview.renderer.enabled);
 			Assert.Same(a.renderer.sharedMaterial.mainTexture, preview.renderer.sharedMaterial.mainTexture);
 			Assert.Contains("Box \"a\"", Harness.Do("screen"));
-			Harness.Do("mouse 1000 " + Rig(a).Split(' ')[1], "wait 1");
+			Harness.Do("mouse " + (Screen.width - 20) + " " + Rig(a).Split(' ')[1], "wait 1");
 			Assert.False(preview.renderer.enabled);
 			Assert.Equal("", EditorMenue.status);
 		});
@@ -102,14 +102,15 @@ public class EditModeTests
 			Scene();
 			Transform row = GameObject.Find("row_COLOR").transform;
 			float x0 = row.position.x, end = x0 - (Items().Last().collider.bounds.min.x - x0);
-			Harness.Do("mouse 1000 700", "down 0", "mouse 900 700", "up 0");
+			int right = Screen.width - 20, top = Screen.height * 19 / 20, low = Screen.height * 2 / 5;
+			Harness.Do("mouse " + right + " " + top, "down 0", "mouse " + (right - 100) + " " + top, "up 0");
 			Near(x0 - 100 * 0.1f * PresEditmode.screenSizeFactor, row.position.x);
 			float x1 = row.position.x;
-			Harness.Do("mouse 1000 300", "down 0", "mouse 900 300", "up 0");
+			Harness.Do("mouse " + right + " " + low, "down 0", "mouse " + (right - 100) + " " + low, "up 0");
 			Assert.Equal(x1, row.position.x);
-			Harness.Do("mouse 1000 700", "down 0", "mouse 10 700", "up 0");
+			Harness.Do("mouse " + right + " " + top, "down 0", "mouse 0 " + top, "up 0");
 			Near(end, row.position.x);
-			Harness.Do("mouse 10 700", "down 0", "mouse 1010 700", "up 0");
+			Harness.Do("mouse " + (right / 2) + " " + top, "down 0", "mouse " + right + " " + top, "up 0");
 			Near(x0, row.position.x);
 		});
 	}

@@ -16,6 +16,7 @@ public class PresObjectRow : MonoBehaviour {
 	private Functions fkt = Functions.SET_TEXTURE;
 	private List<IPresRowable> items = new List<IPresRowable>();
 	private float length = 0;
+	private int filling = 0;
 
 	public PresObjectRow INIT(ContentTypes type, string folder, GameObject scaleParent) {
 		this.type = type;
@@ -33,6 +34,7 @@ public class PresObjectRow : MonoBehaviour {
 	/// images go unless in use or read from a .bin.
 	/// </summary>
 	public IEnumerator createImgPlanes(string folder, bool subdir, Functions fkt) {
+		int run = ++filling;
 		this.folder = folder;
 		this.fkt = fkt;
 		List<string> files = new List<string>();
@@ -54,8 +56,9 @@ public class PresObjectRow : MonoBehaviour {
 		foreach (IPresRowable item in items)
 			item.getTransform().GetComponent<MB_DragNDrop>().Fkt = fkt;
 		layout();
-		// new images one a frame
+		// new images one a frame, until the row is filled again
 		foreach (string f in files) {
+			if (run != filling) yield break;
 			newItem(f);
 			layout();
 			yield return 0;
@@ -109,17 +112,19 @@ public class PresObjectRow : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Scrolls by dx, from the first item at the start to the last one there.
+	/// Scrolls by dx (world units, as the mouse moves), from the first item at the start to the last one there.
 	/// </summary>
 	public void translateX(float dx) {
 		Vector3 p = transform.localPosition;
-		p.x = Mathf.Clamp(p.x + dx, -length, 0);
+		p.x = Mathf.Clamp(p.x + dx / transform.parent.localScale.x, -length, 0);
 		transform.localPosition = p;
 	}
 
 	private IPresRowable newItem(object imgFile) {
 		GameObject go = new GameObject("imgPlane", typeof(MeshFilter), typeof(MeshRenderer), typeof(MeshCollider));
 		PresImagePlane p = go.AddComponent<PresImagePlane>().INIT(this, imgFile);
+		// made at the world origin: parenting keeps that place, so it is moved into the row
+		p.transform.localPosition = Vector3.zero;
 		p.GetComponent<MB_DragNDrop>().Fkt = fkt;
 		items.Add(p);
 		return p;

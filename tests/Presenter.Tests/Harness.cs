@@ -30,8 +30,15 @@ public static class Harness
 		setup.ShadowCopyFiles = "false"; // the IP helper stand-in (libiphlpapi.so) is found beside Assembly-CSharp.dll only
 		AppDomain d = AppDomain.CreateDomain(dir, null, setup);
 		d.SetData("dir", dir);
-		try { d.DoCallBack(body); }
+		d.SetData("body", body);
+		try { d.DoCallBack(RunBody); }
 		finally { AppDomain.Unload(d); Directory.SetCurrentDirectory(Repo); Directory.Delete(dir, true); }
+	}
+	// xunit's exceptions do not cross AppDomains: the failure comes back as its text
+	static void RunBody()
+	{
+		try { ((CrossAppDomainDelegate)AppDomain.CurrentDomain.GetData("body"))(); }
+		catch (Exception e) { throw new Exception(e.ToString()); }
 	}
 	static void Copy(string from, string to)
 	{

@@ -98,7 +98,7 @@ public class FileSystemBrowser
       // Walks up one backslash-separated level at a time until an existing folder is found, e.g.
       // "C:\a\b\gone" becomes "C:\a\b". It stops before the first backslash, so a drive root is
       // never stripped.
-      while (!Directory.Exists(currentDir) && currentDir.LastIndexOf("\\") > 0)
+      while (!Directory.Exists(Path.GetFullPath(currentDir)) && currentDir.LastIndexOf("\\") > 0) // full path: Mono maps backslashes of relative paths only when opening
       {
         currentDir = currentDir.Remove(currentDir.LastIndexOf("\\"));
         setCurrentDirectory(currentDir);
@@ -110,7 +110,7 @@ public class FileSystemBrowser
       // back to the drive list.
       System.IO.DirectoryInfo[] dirs = dir.GetDirectories();
 
-      if (!Directory.Exists(currentDir) || currentDir == "" || currentDir == null)
+      if (!Directory.Exists(Path.GetFullPath(currentDir)) || currentDir == "" || currentDir == null)
       {
         DriveBrowser();
         return false;

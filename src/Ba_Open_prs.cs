@@ -180,7 +180,7 @@ public class Ba_Open_prs : MonoBehaviour, IOpenFile
 
     public void startCheckUpdate(string filename)
     {
-        currentOpenFilename = filename.ToLower();
+        currentOpenFilename = filename; // not lowercased: Mono finds files by their exact name
         StopCoroutine("checkUpdate");
         StartCoroutine("checkUpdate");
     }

@@ -194,7 +194,7 @@ public static class Host
 			sb.Append(new string(' ', depth * 2)).Append(go.name).Append(go.active ? "" : " (inactive)")
 				.Append(" layer ").Append(go.layer).Append(" pos ").Append(t.position);
 			MeshFilter mf = go.GetComponent<MeshFilter>();
-			if (mf != null && mf.sharedMesh != null) sb.Append(" mesh ").Append(mf.sharedMesh.vertexCount).Append(" vertices");
+			if (mf != null && mf.sharedMesh != null) sb.Append(" mesh ").Append(mf.sharedMesh.vertexCount).Append(" vertices").Append(go.renderer != null ? " around " + go.renderer.bounds.center : ""); // where it is drawn (combined meshes are in world space)
 			Renderer r = go.renderer;
 			if (r != null)
 				foreach (Material m in r.sharedMaterials.Where(m => m != null))

@@ -62,7 +62,7 @@ public class PlayerTests : IClassFixture<PublishedScene>
 		{
 			PublishedScene.StartPlayer();
 			string objects = Harness.Do("objects"), screen = Harness.Do("screen");
-			Assert.Contains("body_0 layer 0 pos (0.0, 0.0, 0.0) mesh 48 vertices | material holz_CVB&Z_BOX0 shader Hidden/Presenter_System/Diffuse _Color RGBA(1.000, 0.000, 0.000", objects);
+			Assert.Matches(@"body_0 layer 0 pos \(0.0, 0.0, 0.0\) mesh 48 vertices around \(.*\) \| material holz_CVB&Z_BOX0 shader Hidden/Presenter_System/Diffuse _Color RGBA\(1.000, 0.000, 0.000", objects);
 			Assert.Contains("SC_HALLE&0&0 layer 0 pos (5.0, 0.0, 5.0)", objects);
 			Assert.Matches("BgrCube .* material _sky_env", objects);
 			Assert.Matches("Ground .* material _ground_env", objects);

@@ -42,7 +42,8 @@ namespace UnityEngine
 		static Collider mouseOver, mouseDownOn;
 		static RenderTexture imageSource;
 
-		public static IEnumerable<GameObject> RootObjects { get { return roots.ToArray(); } }
+		/// <summary>The scene's root objects; bundle templates (assets) are not in the scene.</summary>
+		public static IEnumerable<GameObject> RootObjects { get { return roots.Where(g => !g.isPrefab).ToArray(); } }
 
 		/// <summary>Builds a scene: Awake waits until the builder has made every object.</summary>
 		public static void BuildScene(Action builder)

@@ -51,9 +51,9 @@ public class PresenterObject_Geometry : APresenterObject, IDropable
         if (P_Material.animColors != null)
             setAnimColors(P_Material.animColors);
         readAnimColors();
-        StartCoroutine(co_startAnim(ValroNo.isNight));
         if (animation.name.Contains("NONE_ANIM_NIGHT"))
         {
+            StartCoroutine(co_startAnim(ValroNo.isNight));
             ValroNo.setNightEvent += startAnimOnDay;
         }
     }
@@ -247,7 +247,7 @@ public class PresenterObject_Geometry : APresenterObject, IDropable
 
     /// <summary>
     /// false stops the animation and shows the base material; true waits until the material's loop
-    /// finishes before replaying and reapplying the day or night state.
+    /// finishes before replaying; NONE_ANIM_NIGHT parts then get their day or night state again.
     /// </summary>
     private IEnumerator c_holdAnimForEdit(bool b)
     {
@@ -265,7 +265,8 @@ public class PresenterObject_Geometry : APresenterObject, IDropable
                     yield return 0;
                 }
                 animation.Play();
-                StartCoroutine(co_startAnim(ValroNo.isNight));
+                if (animation.name.Contains("NONE_ANIM_NIGHT"))
+                    StartCoroutine(co_startAnim(ValroNo.isNight));
             }
         }
     }

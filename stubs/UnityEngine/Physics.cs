@@ -108,13 +108,16 @@ namespace UnityEngine
 			Vector3[] v = m.vertices;
 			int[] t = m.triangles;
 			int best = -1; float bu = 0, bv = 0;
+			// Front faces only (clockwise seen from the ray), as Unity's mesh colliders; a mirroring transform turns them.
+			Matrix4x4 toWorld = transform.localToWorldMatrix;
+			bool mirrored = Vector3.Dot(Vector3.Cross(toWorld.GetColumn(0), toWorld.GetColumn(1)), toWorld.GetColumn(2)) < 0;
 			for (int i = 0; i + 2 < t.Length; i += 3)
 			{
-				// Möller-Trumbore, both faces.
+				// Möller-Trumbore.
 				Vector3 a = v[t[i]], e1 = v[t[i + 1]] - a, e2 = v[t[i + 2]] - a;
 				Vector3 p = Vector3.Cross(d, e2);
 				float det = Vector3.Dot(e1, p);
-				if (det == 0f) continue;
+				if (mirrored ? det >= 0f : det <= 0f) continue;
 				float inv = 1f / det;
 				Vector3 s = o - a;
 				float u = Vector3.Dot(s, p) * inv;

@@ -42,7 +42,7 @@ public class SymbolKindsTests
 	}
 	static T Po<T>(string key) where T : Component { return GameObject.Find((typeof(T) == typeof(PresenterSceneObject) ? "" : "PO_") + key + "&0&").GetComponent<T>(); }
 	static Mesh MeshOf(string name) { return GameObject.Find(name).GetComponent<MeshFilter>().sharedMesh; }
-	static void Near(Vector3 a, Vector3 b) { Assert.True((a - b).magnitude < 0.01f, a + " != " + b); }
+	static void Near(Vector3 a, Vector3 b) { if ((a - b).magnitude > 0.01f) throw new System.Exception(a + " != " + b); }
 
 	[Fact]
 	public void SceneObjectsAreClonedPerRowPinnedAndHideTheGround()
@@ -108,6 +108,122 @@ public class SymbolKindsTests
 			Assert.Equal(Mathf.PI / 2, area.transform.localScale.y, 3);
 			mat.reset();
 			Assert.Equal(10f, area.transform.localScale.y);
+		});
+	}
+
+	[Fact]
+	public void PartsBehaveByTheirNamesAndScripts()
+	{
+		Harness.Run(() =>
+		{
+			Harness.StartEditor();
+			Sym("Z_PARTS", new[] { F.Material("te_schein", "Diffuse", 1, 1, 0) }, Part("body_coll", Box("body_coll"), "Z-body"), Part("side", Box("side"), "Z-side"),
+				Part("shd_floor", Box("shd_floor", 1, 0, 1), "Z-shd"), Part("top_constZ", Box("top_constZ"), "Z-top"), Part("one_isSingle", Box("one_isSingle"), "Z-one"),
+				Part("knob_NON_EDITABLE", Box("knob_NON_EDITABLE"), "Z-knob"), Part("lamp", Box("lamp"), "te_schein"), Part("plate_uvwTOP", Box("plate_uvwTOP"), "Z-plate"),
+				Part("tagged", Box("tagged"), "Z-tag", "{\"type\":\"SymbolGeometrieProperties\",\"fields\":{\"isSingle\":true}}"),
+				Part("face", Box("face"), "Z-face", "{\"type\":\"Billboard1\"}"));
+			Sym("Z_SK_CE_1", new string[0], Part("sky", Box("sky"), "Z-sky"));
+			Open(Row("Z_PARTS", 0, 0, 0), Row("Z_PARTS", 5, 0, 0), Row("Z_SK_CE_1", 9, 9, 0));
+			System.Func<string, PresenterObject_Geometry> geo = n => GameObject.Find(n).GetComponent<PresenterObject_Geometry>();
+			Assert.False(geo("body_coll_0").collider.isTrigger);
+			Assert.True(geo("side_0").collider.isTrigger);
+			Assert.Equal(19, geo("shd_floor_0").gameObject.layer);
+			Assert.Null(geo("shd_floor_0").collider);
+			Assert.Equal(12, geo("top_constZ_0").gameObject.layer);
+			Assert.Null(GameObject.Find("side_1"));
+			Assert.NotNull(GameObject.Find("one_isSingle_1"));
+			Assert.NotNull(GameObject.Find("tagged_1"));
+			Assert.Equal(PRES_Material.specialMaterials.NON_EDITABLE, geo("knob_NON_EDITABLE_0").P_Material.isSpecialMat);
+			Assert.Equal("Presenter_3/Special/Licht", geo("lamp_0").P_Material.shader.name);
+			Assert.True(MeshOf("plate_uvwTOP_0").uv2.All(u => u.x >= 3000 && u.x < 5000));
+			Assert.Contains(MeshOf("side_0").uv2, u => u.x < 3000);
+			Assert.True(GameObject.Find("Z_PARTS&0&").transform.Find("face").renderer.sharedMaterial.HasProperty("_Scale"));
+			Assert.Equal(PRES_Material.specialMaterials.Z_HIMMEL, geo("sky_0").P_Material.isSpecialMat);
+		});
+	}
+
+	[Fact]
+	public void PlacementFollowsTheRowMirrorsAndStacksOnConstZParts()
+	{
+		Harness.Run(() =>
+		{
+			Harness.StartEditor();
+			Sym("Z_FLOOR", new string[0], Part("floor_constZ", Box("floor_constZ", 4, 4, 0.2f), "F-floor"));
+			Sym("G_WALL", new string[0], Part("wall", Ribbon("wall", 4, 0.5f), "W-wall"));
+			Open(Row("Z_FLOOR", 0, 0, 0), Row("G_WALL", 0, 1, 0), Row("G_WALL", -10, 0, 0, -1), Row("G_WALL", -20, 0, 0.5f, 1, 90));
+			PresenterSymbolObject po = Po<PresenterSymbolObject>("G_WALL");
+			Near(new Vector3(0, 0.2f, -1), po.getPositionFromTransforms(0));
+			Near(new Vector3(10, 0, 0), po.getPositionFromTransforms(1));
+			Near(new Vector3(20, 0.5f, 0), po.getPositionFromTransforms(2));
+			Near(Vector3.up, po.transforms[2].MultiplyVector(Vector3.forward));
+			Near(Vector3.forward, po.transforms[2].MultiplyVector(Vector3.right));
+			Mesh m = MeshOf("wall_0");
+			Vector3[] v = m.vertices;
+			int[] t = m.triangles;
+			Assert.Equal(new[] { 8.5f, 9.5f }, new[] { v.Skip(10).Take(10).Min(p => p.x), v.Skip(10).Take(10).Max(p => p.x) });
+			System.Func<int, Vector3> normal = k => Vector3.Cross(v[t[k + 1]] - v[t[k]], v[t[k + 2]] - v[t[k]]);
+			Assert.True(Vector3.Dot(normal(0), normal(t.Length / 3)) > 0);
+		});
+	}
+
+	[Fact]
+	public void LargeSymbolsGetRayMeshesAndLodMeshes()
+	{
+		Harness.Run(() =>
+		{
+			Harness.StartEditor();
+			Sym("G_BIG", new string[0], Part("big", Ribbon("big", 2600), "B-big"));
+			Sym("S_CHAIR", new string[0], Part("seat", Ribbon("seat", 1300), "C-seat"));
+			Sym("T_DESK", new string[0], Part("desk", Ribbon("desk", 2500), "D-desk"));
+			Open(new[] { Row("G_BIG", 0, 0, 0), Row("G_BIG", -5, 0, 0), Row("S_CHAIR", 0, 10, 0), Row("S_CHAIR", -2, 10, 0) }
+				.Concat(Enumerable.Range(0, 100).Select(i => Row("T_DESK", i, 20, 0))).ToArray());
+			GameObject ray = GameObject.Find("PO_G_BIG&0&").transform.Find("cubus_0").gameObject;
+			Assert.Equal(21, ray.layer);
+			Assert.False(ray.renderer.enabled);
+			Assert.Null(GameObject.Find("big_0").collider);
+			Ray r = new Ray(new Vector3(5.5f, 0.5f, -5), Vector3.forward);
+			RaycastHit hit;
+			Assert.True(Physics.Raycast(r, out hit, 3000, 1 << 21));
+			Assert.Equal(1, hit.collider.GetComponent<PresenterObject_Geometry>().setSymbolToId(ref hit, r));
+			Assert.Equal("big", hit.collider.name);
+
+			Transform chair = GameObject.Find("PO_S_CHAIR&0&").transform;
+			Assert.Equal(16, chair.Find("front_0").gameObject.layer);
+			Assert.IsType<RenderTexture>(chair.Find("front_0").renderer.sharedMaterial.mainTexture);
+			Assert.Equal(6, GameObject.Find("S_CHAIR&0&").GetComponentsInChildren<Camera>().Count(c => c.targetTexture != null));
+			Transform desk = GameObject.Find("PO_T_DESK&0&").transform;
+			Assert.Null(desk.Find("desk_0"));
+			Assert.NotNull(desk.Find("front_0"));
+		});
+	}
+
+	[Fact]
+	public void AnimatedPartsPlayNightPartsOnlyAtNightAndHoldWhileEdited()
+	{
+		Harness.Run(() =>
+		{
+			Harness.StartEditor();
+			Sym("G_ANIM", new string[0], Part("spin", Box("spin"), "A-spin", "{\"type\":\"Animation\",\"clip\":\"turn\"}"),
+				Part("lamp_NONE_ANIM_NIGHT", Box("lamp_NONE_ANIM_NIGHT"), "A-lamp", "{\"type\":\"Animation\",\"clip\":\"blink\"}"));
+			Directory.CreateDirectory(Path.Combine(Harness.Dir, "Data/Symbole_3/animColorData"));
+			File.WriteAllText(Path.Combine(Harness.Dir, "Data/Symbole_3/animColorData/G_ANIM.cAnim"), "disco;2;1;0;0;1;0;0;1;1\n");
+			Open(Row("G_ANIM", 0, 0, 0));
+			Animation spin = GameObject.Find("spin_0").animation, lamp = GameObject.Find("lamp_NONE_ANIM_NIGHT_0").animation;
+			Assert.True(spin.isPlaying);
+			Assert.False(lamp.isPlaying);
+			Harness.Do("button Nacht/Tag", "frames 2");
+			Assert.True(lamp.isPlaying);
+
+			PresenterObject_Geometry geo = spin.GetComponent<PresenterObject_Geometry>();
+			geo.setAnimColors(geo.animColorDic["disco"]);
+			Assert.Equal(Color.red, geo.P_Material.Base_Material.color);
+			var dnd = new MB_DragNDrop.DnDObject { Function = Enums.Functions.SET_COLOR, ContentType = Enums.ContentTypes.COLOR, Content = Color.blue };
+			geo.setDragOver(new RaycastHit(), dnd, true);
+			Host.Frames(1);
+			Assert.False(spin.isPlaying);
+			geo.setDragOver(new RaycastHit(), dnd, false);
+			Host.Frames(2);
+			Assert.True(spin.isPlaying);
 		});
 	}
 }

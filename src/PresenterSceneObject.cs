@@ -96,5 +96,6 @@ private Regex noTrans = new Regex(@"\bSC_KGS|\bSC_KONFZ_I");
         for(int i = 0; i < sceneGo.Length; i++){
             Destroy(sceneGo[i], 0.3f);
         }
+        Destroy(gameObject, 0.3f);
     }
 }

@@ -226,4 +226,25 @@ public class SymbolKindsTests
 			Assert.True(spin.isPlaying);
 		});
 	}
+
+	[Fact]
+	public void OpeningAnotherSceneDestroysTheOldOne()
+	{
+		Harness.Run(() =>
+		{
+			Harness.StartEditor();
+			Sym("SC_HALLE", new string[0], Part("wall", Box("wall"), "X-wall"));
+			Sym("SP_BB_TREE", new[] { "{\"name\":\"BB-tree\",\"shader\":\"Presenter/Billboard\"}" }, Part("tree", Box("tree"), "BB-tree"));
+			Sym("S_CHAIR", new string[0], Part("seat", Ribbon("seat", 1300), "C-seat", "{\"type\":\"Animation\",\"clip\":\"turn\"}"));
+			Sym("G_BIG", new string[0], Part("big", Ribbon("big", 2600), "B-big"));
+			Sym("G_OTHER", new string[0], Part("other", Box("other"), "O-other"));
+			Open(Row("SC_HALLE", 0, 0, 0), Row("SP_BB_TREE", 0, 0, 0), Row("S_CHAIR", 0, 0, 0), Row("S_CHAIR", 1, 0, 0), Row("G_BIG", 0, 0, 0));
+			Open(Row("G_OTHER", 0, 0, 0));
+			Host.Frames(15);
+			string[] old = { "halle", "tree", "chair", "big", "seat", "wall", "cubus_0", "scam_", "lod_rt", "_combined" };
+			string left = string.Join(", ", Object.FindSceneObjectsOfType(typeof(Object)).Where(o => o is RenderTexture || old.Any(n => o.name.ToLower().Contains(n))));
+			if (left != "") throw new System.Exception("left: " + left);
+			Assert.NotNull(GameObject.Find("other_0"));
+		});
+	}
 }

@@ -17,20 +17,16 @@ public class SymbolKindsTests
 		var t = Enumerable.Range(0, n).SelectMany(k => new[] { 2 * k, 2 * k + 1, 2 * k + 2, 2 * k + 1, 2 * k + 3, 2 * k + 2 });
 		return "{\"name\":\"" + name + "\",\"vertices\":[" + string.Join(",", v) + "],\"triangles\":[" + string.Join(",", t) + "]}";
 	}
-	static string Part(string name, string mesh, string mat, string script = null)
-	{
-		return F.Node(name, mesh, new[] { mat }, script == null ? null : "\"scripts\":[" + script + "]");
-	}
-	static void Sym(string symbol, string[] mats, params string[] parts)
-	{
-		F.Bundle(F.SymbolPath(Harness.Dir, symbol), F.Node(symbol, null, null, null, parts), mats);
-	}
+	static string Part(string name, string mesh, string mat, string script = null) { return F.Node(name, mesh, new[] { mat }, script == null ? null : "\"scripts\":[" + script + "]"); }
+	static string P(string name, string mat, string script = null) { return Part(name, Box(name), mat, script); }
+	static void Sym(string symbol, string[] mats, params string[] parts) { F.Bundle(F.SymbolPath(Harness.Dir, symbol), F.Node(symbol, null, null, null, parts), mats); }
+	const string BB = "{\"name\":\"BB-tree\",\"shader\":\"Presenter/Billboard\",\"tags\":{\"RenderType\":\"Transparent\"}}";
 	/// <summary>A .prs row with upright axes: position, scale, turn (field 16) and field 17.</summary>
 	static string Row(string symbol, float x, float y, float z, float sx = 1, float turn = 0)
 	{
 		return symbol + ";1;0;0;0;1;0;0;0;1;" + S(x) + ";" + S(y) + ";" + S(z) + ";" + S(sx) + ";1;1;" + S(turn) + ";0";
 	}
-	static Ba_Open_prs Open(params string[] rows)
+	static void Open(params string[] rows)
 	{
 		string prs = Path.Combine(Harness.Dir, "scene" + rows.Length + ".prs");
 		F.Prs(prs, rows);
@@ -38,7 +34,6 @@ public class SymbolKindsTests
 		open.openFile(prs);
 		for (int i = 0; i < 200 && open.getErrorCode() > 0; i++) Host.Frames(1);
 		Host.Frames(3);
-		return open;
 	}
 	static T Po<T>(string key) where T : Component { return GameObject.Find((typeof(T) == typeof(PresenterSceneObject) ? "" : "PO_") + key + "&0&").GetComponent<T>(); }
 	static Mesh MeshOf(string name) { return GameObject.Find(name).GetComponent<MeshFilter>().sharedMesh; }
@@ -50,8 +45,8 @@ public class SymbolKindsTests
 		Harness.Run(() =>
 		{
 			Harness.StartEditor();
-			foreach (string s in new[] { "SC_HALLE", "SC_KGS_A", "TER_HILL" }) Sym(s, new string[0], Part("wall", Box("wall"), "X-wall"));
-			Sym("SP_POOL", new string[0], Part("pond", Box("pond"), "X-water", "{\"type\":\"Water\"}"));
+			foreach (string s in new[] { "SC_HALLE", "SC_KGS_A", "TER_HILL" }) Sym(s, new string[0], P("wall", "X-wall"));
+			Sym("SP_POOL", new string[0], P("pond", "X-water", "{\"type\":\"Water\"}"));
 			Open(Row("SC_HALLE", 1, 2, 0), Row("SC_HALLE", 3, 4, 0.5f, 2, 90), Row("SC_KGS_A", 5, 5, 0), Row("TER_HILL", 0, 0, 0), Row("SP_POOL", 2, 2, 0));
 			Transform t = GameObject.Find("SC_HALLE&0&1").transform;
 			Near(new Vector3(-1, 0, -2), GameObject.Find("SC_HALLE&0&0").transform.position);
@@ -71,8 +66,7 @@ public class SymbolKindsTests
 		Harness.Run(() =>
 		{
 			Harness.StartEditor();
-			Sym("SP_BB_TREE", new[] { "{\"name\":\"BB-tree\",\"shader\":\"Presenter/Billboard\",\"tags\":{\"RenderType\":\"Transparent\"}}" },
-				Part("tree", Box("tree", 1, 0.2f, 2), "BB-tree"));
+			Sym("SP_BB_TREE", new[] { BB }, Part("tree", Box("tree", 1, 0.2f, 2), "BB-tree"));
 			Open(Row("SP_BB_TREE", 0, -2, 0), Row("SP_BB_TREE", 0, -40, 0), Row("SP_BB_TREE", 0, -20, 0));
 			GameObject combined = GameObject.Find("SP_BB_TREE&0&").transform.Find("_combined").gameObject;
 			Mesh m = combined.GetComponent<MeshFilter>().sharedMesh;
@@ -92,7 +86,7 @@ public class SymbolKindsTests
 		Harness.Run(() =>
 		{
 			Harness.StartEditor();
-			Sym("SP_AREA_A", new string[0], Part("area", Box("area"), "AREA-pic"));
+			Sym("SP_AREA_A", new string[0], P("area", "AREA-pic"));
 			Sym("SP_SIL_MAN", new string[0], Part("man", Box("man", 1, 0.1f, 2), "SIL-man"));
 			Open(Row("SP_AREA_A", 3, 3, 0), Row("SP_SIL_MAN", 0, -5, 0));
 			MeshCollider col = GameObject.Find("PO_SP_SIL_MAN&0&").GetComponentInChildren<MeshCollider>();
@@ -117,12 +111,12 @@ public class SymbolKindsTests
 		Harness.Run(() =>
 		{
 			Harness.StartEditor();
-			Sym("Z_PARTS", new[] { F.Material("te_schein", "Diffuse", 1, 1, 0) }, Part("body_coll", Box("body_coll"), "Z-body"), Part("side", Box("side"), "Z-side"),
-				Part("shd_floor", Box("shd_floor", 1, 0, 1), "Z-shd"), Part("top_constZ", Box("top_constZ"), "Z-top"), Part("one_isSingle", Box("one_isSingle"), "Z-one"),
-				Part("knob_NON_EDITABLE", Box("knob_NON_EDITABLE"), "Z-knob"), Part("lamp", Box("lamp"), "te_schein"), Part("plate_uvwTOP", Box("plate_uvwTOP"), "Z-plate"),
-				Part("tagged", Box("tagged"), "Z-tag", "{\"type\":\"SymbolGeometrieProperties\",\"fields\":{\"isSingle\":true}}"),
-				Part("face", Box("face"), "Z-face", "{\"type\":\"Billboard1\"}"));
-			Sym("Z_SK_CE_1", new string[0], Part("sky", Box("sky"), "Z-sky"));
+			Sym("Z_PARTS", new[] { F.Material("te_schein", "Diffuse", 1, 1, 0) }, P("body_coll", "Z-body"), P("side", "Z-side"),
+				Part("shd_floor", Box("shd_floor", 1, 0, 1), "Z-shd"), P("top_constZ", "Z-top"), P("one_isSingle", "Z-one"),
+				P("knob_NON_EDITABLE", "Z-knob"), P("lamp", "te_schein"), P("plate_uvwTOP", "Z-plate"),
+				P("tagged", "Z-tag", "{\"type\":\"SymbolGeometrieProperties\",\"fields\":{\"isSingle\":true}}"),
+				P("face", "Z-face", "{\"type\":\"Billboard1\"}"));
+			Sym("Z_SK_CE_1", new string[0], P("sky", "Z-sky"));
 			Open(Row("Z_PARTS", 0, 0, 0), Row("Z_PARTS", 5, 0, 0), Row("Z_SK_CE_1", 9, 9, 0));
 			System.Func<string, PresenterObject_Geometry> geo = n => GameObject.Find(n).GetComponent<PresenterObject_Geometry>();
 			Assert.False(geo("body_coll_0").collider.isTrigger);
@@ -203,8 +197,8 @@ public class SymbolKindsTests
 		Harness.Run(() =>
 		{
 			Harness.StartEditor();
-			Sym("G_ANIM", new string[0], Part("spin", Box("spin"), "A-spin", "{\"type\":\"Animation\",\"clip\":\"turn\"}"),
-				Part("lamp_NONE_ANIM_NIGHT", Box("lamp_NONE_ANIM_NIGHT"), "A-lamp", "{\"type\":\"Animation\",\"clip\":\"blink\"}"));
+			Sym("G_ANIM", new string[0], P("spin", "A-spin", "{\"type\":\"Animation\",\"clip\":\"turn\"}"),
+				P("lamp_NONE_ANIM_NIGHT", "A-lamp", "{\"type\":\"Animation\",\"clip\":\"blink\"}"));
 			Directory.CreateDirectory(Path.Combine(Harness.Dir, "Data/Symbole_3/animColorData"));
 			File.WriteAllText(Path.Combine(Harness.Dir, "Data/Symbole_3/animColorData/G_ANIM.cAnim"), "disco;2;1;0;0;1;0;0;1;1\n");
 			Open(Row("G_ANIM", 0, 0, 0));
@@ -233,11 +227,11 @@ public class SymbolKindsTests
 		Harness.Run(() =>
 		{
 			Harness.StartEditor();
-			Sym("SC_HALLE", new string[0], Part("wall", Box("wall"), "X-wall"));
-			Sym("SP_BB_TREE", new[] { "{\"name\":\"BB-tree\",\"shader\":\"Presenter/Billboard\"}" }, Part("tree", Box("tree"), "BB-tree"));
+			Sym("SC_HALLE", new string[0], P("wall", "X-wall"));
+			Sym("SP_BB_TREE", new[] { BB }, P("tree", "BB-tree"));
 			Sym("S_CHAIR", new string[0], Part("seat", Ribbon("seat", 1300), "C-seat", "{\"type\":\"Animation\",\"clip\":\"turn\"}"));
 			Sym("G_BIG", new string[0], Part("big", Ribbon("big", 2600), "B-big"));
-			Sym("G_OTHER", new string[0], Part("other", Box("other"), "O-other"));
+			Sym("G_OTHER", new string[0], P("other", "O-other"));
 			Open(Row("SC_HALLE", 0, 0, 0), Row("SP_BB_TREE", 0, 0, 0), Row("S_CHAIR", 0, 0, 0), Row("S_CHAIR", 1, 0, 0), Row("G_BIG", 0, 0, 0));
 			Open(Row("G_OTHER", 0, 0, 0));
 			Host.Frames(15);

@@ -79,7 +79,7 @@ namespace UnityEngine
 				for (int i = 0; i <= rows; i++)
 					for (int j = 0; j <= cols; j++)
 					{
-						float th = Mathf.PI * i / rows, ph = 2 * Mathf.PI * j / cols;
+						double th = Math.PI * i / rows, ph = 2 * Math.PI * j / cols;
 						Vector3 p = plane ? new Vector3(j - 5f, 0, i - 5f)
 							: new Vector3((float)(Math.Sin(th) * Math.Cos(ph)), (float)Math.Cos(th), (float)(Math.Sin(th) * Math.Sin(ph))) * 0.5f;
 						v.Add(p); n.Add(plane ? Vector3.up : p * 2f);

@@ -117,7 +117,7 @@ namespace UnityEngine
 				Vector3 a = v[t[i]], e1 = v[t[i + 1]] - a, e2 = v[t[i + 2]] - a;
 				Vector3 p = Vector3.Cross(d, e2);
 				float det = Vector3.Dot(e1, p);
-				if (mirrored ? det >= 0f : det <= 0f) continue;
+				if (mirrored ? det > -1e-12f : det < 1e-12f) continue;
 				float inv = 1f / det;
 				Vector3 s = o - a;
 				float u = Vector3.Dot(s, p) * inv;

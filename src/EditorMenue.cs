@@ -721,6 +721,7 @@ public class EditorMenue : MonoBehaviour, IMenue
                         if (GUI.Button(db.getRect(), (Ba_TextFromCSV.getMsgText(s))))
                         {
                             geom.setAnimColors(geom.animColorDic[s]);
+                            change = true;
                         }
                     }
                 }

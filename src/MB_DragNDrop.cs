@@ -82,8 +82,8 @@ public class MB_DragNDrop : MonoBehaviour {
 		/// overwritten by the disabled icon.
 		/// </summary>
 		public void disable(bool b) {
-			if(b&&!isDisabled) {
-				// Needs an owner with a renderer; the owner is set by setDnDObject.
+			if(b&&!isDisabled&&owner!=null) {
+				// The owner is set by setDnDObject; the tool panel's payloads have none and show nothing.
 				_mainTex=owner.renderer.sharedMaterial.mainTexture;
 				owner.renderer.sharedMaterial.mainTexture=disableTex;
 				isDisabled=true;

@@ -203,7 +203,13 @@ public static class Host
 					if (m.HasProperty("_Color")) sb.Append(" _Color ").Append(m.GetColor("_Color"));
 					if (m.mainTexture != null) sb.Append(" _MainTex ").Append(m.mainTexture.name).Append(" offset ").Append(m.GetTextureOffset("_MainTex")).Append(" scale ").Append(m.GetTextureScale("_MainTex"));
 					if (m.HasProperty("_LogoTex") && m.GetTexture("_LogoTex") != null) sb.Append(" _LogoTex ").Append(m.GetTexture("_LogoTex").name);
+					foreach (string f in new[] { "_Opacity", "_Reflection", "_Bumpness", "_Lighting", "_SelfIllum", "_LogoAlpha" })
+						if (m.HasProperty(f)) sb.Append(" ").Append(f).Append(" ").Append(m.GetFloat(f).ToString("0.##", inv));
+					foreach (string v in new[] { "_WrapLogo", "_AnimLogo" })
+						if (m.HasProperty(v)) { Vector4 q = m.GetVector(v); sb.Append(" ").Append(v).Append(" (").Append(string.Join(", ", new[] { q.x, q.y, q.z, q.w }.Select(e => e.ToString("G4", inv)))).Append(")"); }
 				}
+			Light l = go.light;
+			if (l != null) sb.Append(" light ").Append(l.enabled ? "on" : "off").Append(" intensity ").Append(l.intensity.ToString("0.##", inv)).Append(" shadows ").Append(l.shadows);
 			sb.AppendLine();
 			Collider c = go.collider;
 			if (c != null && c.enabled)

@@ -13,13 +13,15 @@ namespace UnityEngine
 	{
 		internal static readonly List<Object> all = new List<Object>();
 		internal bool destroyed;
+		/// <summary>Loaded by Resources.Load: an asset, not a scene object.</summary>
+		internal bool asset;
 		string objName = "";
 		public Object() { all.Add(this); }
 		public virtual string name { get { return objName; } set { objName = value; } }
 		public HideFlags hideFlags { get; set; }
 
 		/// <summary>Copy for Instantiate of assets (Mesh, Texture2D, Material override it to copy their data).</summary>
-		internal virtual Object CloneForInstantiate() { Object o = (Object)MemberwiseClone(); all.Add(o); return o; }
+		internal virtual Object CloneForInstantiate() { Object o = (Object)MemberwiseClone(); o.asset = false; all.Add(o); return o; }
 		internal virtual void OnDestroyInternal() { }
 
 		public static implicit operator bool(Object o) { return !ReferenceEquals(o, null) && !o.destroyed; }
@@ -63,10 +65,10 @@ namespace UnityEngine
 			return o;
 		}
 
-		/// <summary>Live objects of the type; components only of active scene objects.</summary>
+		/// <summary>Live objects of the type, no assets; components only of active scene objects.</summary>
 		public static Object[] FindSceneObjectsOfType(Type type)
 		{
-			return all.Where(o => !o.destroyed && type.IsInstanceOfType(o) && (!(o is Component) || ((Component)o).gameObject.activeInHierarchy)
+			return all.Where(o => !o.destroyed && !o.asset && type.IsInstanceOfType(o) && (!(o is Component) || ((Component)o).gameObject.activeInHierarchy)
 				&& !(o is GameObject && !((GameObject)o).activeInHierarchy)).ToArray();
 		}
 		public static Object FindObjectOfType(Type type) { return FindSceneObjectsOfType(type).FirstOrDefault(); }

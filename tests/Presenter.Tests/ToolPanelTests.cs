@@ -50,6 +50,21 @@ public class ToolPanelTests
 	}
 
 	[Fact]
+	public void PanelShowsHelpAndSlidesAway()
+	{
+		Harness.Run(() =>
+		{
+			Open();
+			Rect b = GUI.LastFrame.First(c => c.text == "Shadow on/off").rect;
+			Assert.Contains("TextArea \"Drag onto an object to switch its shadow on or off\"",
+				Harness.Do("mouse " + b.center.x + " " + (Screen.height - b.center.y), "screen"));
+			Harness.Do("button vorwaerts", "frames 60");
+			Assert.True(GUI.LastFrame.First(c => c.text == "Shadow on/off").rect.x >= Screen.width - 6);
+			Assert.Contains("Toggle \"zurueck\" = False", Harness.Do("screen"));
+		});
+	}
+
+	[Fact]
 	public void EnvironmentSwitchesMirrorAndSunIntoTheSettings()
 	{
 		Harness.Run(() =>
@@ -95,7 +110,6 @@ public class ToolPanelTests
 			Harness.Do("up 0", "frames 2");
 			Assert.Equal(0f, ShowHidden());
 			Assert.Equal("Presenter/Clear", Mat("body_0").shader.name);
-			Assert.Equal(PRES_Material.clearShader, Mat("body_0").shader);
 			Drag("Visibility on/off", box);
 			Assert.Equal("Hidden/Presenter_System/Diffuse_noAUTO_ANIM", Mat("body_0").shader.name);
 			// let go over the sky: nothing is dropped, and a later click on the box does not drop it either

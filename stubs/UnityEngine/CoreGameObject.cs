@@ -197,6 +197,5 @@ namespace UnityEngine
 			return Runtime.StartCoroutine(this, (IEnumerator)m.Invoke(this, null), methodName);
 		}
 		public void StopCoroutine(string methodName) { Runtime.StopCoroutines(this, methodName); }
-		public void StopAllCoroutines() { Runtime.StopCoroutines(this, null); }
 	}
 }

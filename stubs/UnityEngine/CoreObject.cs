@@ -99,7 +99,6 @@ namespace UnityEngine
 		public static void LogWarning(object m, Object context) { logHandler("Warning: " + m); }
 		public static void LogError(object m) { logHandler("Error: " + m); }
 		public static void LogError(object m, Object context) { logHandler("Error: " + m); }
-		public static void LogException(Exception e) { logHandler("Exception: " + e); }
 	}
 
 	public static class Time

@@ -29,7 +29,6 @@ namespace UnityEngine
 			if (par != null) par.children.Add(this); else Runtime.roots.Add(gameObject);
 		}
 		public Transform root { get { Transform t = this; while (t.par != null) t = t.par; return t; } }
-		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int i) { return children[i]; }
 		public Transform Find(string n) { return children.Find(c => c.name == n); }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
@@ -69,10 +68,8 @@ namespace UnityEngine
 
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-		public Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint3x4(p); }
 		public Vector3 InverseTransformPoint(Vector3 p) { return worldToLocalMatrix.MultiplyPoint3x4(p); }
 		public void Rotate(float x, float y, float z) { localRotation = localRotation * Quaternion.Euler(x, y, z); }
 		public void Translate(Vector3 v) { position += TransformDirection(v); }
-		public void LookAt(Vector3 p) { rotation = Quaternion.LookRotation(p - position); }
 	}
 }

@@ -43,13 +43,7 @@ namespace UnityEngine
         public static float Clamp01(float v) => v < 0f ? 0f : v > 1f ? 1f : v;
         public static bool Approximately(float a, float b) => Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-        public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0f;
-        public static float Repeat(float t, float length) => t - Floor(t / length) * length;
-        public static float PingPong(float t, float length) { t = Repeat(t, length * 2f); return length - Math.Abs(t - length); }
-        public static float DeltaAngle(float current, float target) { float d = Repeat(target - current, 360f); return d > 180f ? d - 360f : d; }
-        public static float LerpAngle(float a, float b, float t) => a + DeltaAngle(a, b) * Clamp01(t);
         public static float MoveTowards(float current, float target, float maxDelta) => Math.Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
-        public static bool IsPowerOfTwo(int v) => v > 0 && (v & (v - 1)) == 0;
         public static int NextPowerOfTwo(int v) { int p = 1; while (p < v && p > 0) p <<= 1; return v <= 0 ? 0 : p; }
         public static int ClosestPowerOfTwo(int v)
         {
@@ -93,9 +87,7 @@ namespace UnityEngine
         public static Color magenta => new Color(1, 0, 1, 1);
         public static Color yellow => new Color(1, 0.92156863f, 0.015686275f, 1);
         public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1);
-        public static Color grey => gray;
         public static Color clear => new Color(0, 0, 0, 0);
-        public float grayscale => 0.299f * r + 0.587f * g + 0.114f * b;
         public float this[int i]
         {
             get { switch (i) { case 0: return r; case 1: return g; case 2: return b; case 3: return a; default: throw new IndexOutOfRangeException("Invalid Color index!"); } }
@@ -156,34 +148,12 @@ namespace UnityEngine
         public void SetMinMax(Vector3 min, Vector3 max) { m_extents = (max - min) * 0.5f; m_center = min + m_extents; }
         public void Encapsulate(Vector3 p) => SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p));
         public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
-        public void Expand(float amount) { m_extents += Vector3.one * (amount * 0.5f); }
         public bool Contains(Vector3 p)
         {
             Vector3 lo = min, hi = max;
             return p.x >= lo.x && p.x <= hi.x && p.y >= lo.y && p.y <= hi.y && p.z >= lo.z && p.z <= hi.z;
         }
-        public bool Intersects(Bounds b)
-        {
-            Vector3 lo = min, hi = max, blo = b.min, bhi = b.max;
-            return lo.x <= bhi.x && hi.x >= blo.x && lo.y <= bhi.y && hi.y >= blo.y && lo.z <= bhi.z && hi.z >= blo.z;
-        }
-        public bool IntersectRay(Ray ray) => IntersectRay(ray, out _);
         // Slab test; distance is along the ray from its origin (0 when the origin is inside).
-        public bool IntersectRay(Ray ray, out float distance)
-        {
-            float tmin = 0f, tmax = float.PositiveInfinity; Vector3 o = ray.origin, d = ray.direction, lo = min, hi = max;
-            distance = 0f;
-            for (int i = 0; i < 3; i++)
-            {
-                if (Math.Abs(d[i]) < 1e-12f) { if (o[i] < lo[i] || o[i] > hi[i]) return false; continue; }
-                float t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i];
-                if (t1 > t2) { var t = t1; t1 = t2; t2 = t; }
-                tmin = Math.Max(tmin, t1); tmax = Math.Min(tmax, t2);
-                if (tmin > tmax) return false;
-            }
-            distance = tmin;
-            return true;
-        }
         public static bool operator ==(Bounds a, Bounds b) => a.m_center == b.m_center && a.m_extents == b.m_extents;
         public static bool operator !=(Bounds a, Bounds b) => !(a == b);
         public override bool Equals(object o) => o is Bounds b && m_center.Equals(b.m_center) && m_extents.Equals(b.m_extents);
@@ -197,7 +167,6 @@ namespace UnityEngine
         public Ray(Vector3 origin, Vector3 direction) { m_origin = origin; m_direction = direction.normalized; }
         public Vector3 origin { get => m_origin; set => m_origin = value; }
         public Vector3 direction { get => m_direction; set => m_direction = value.normalized; }
-        public Vector3 GetPoint(float distance) => m_origin + m_direction * distance;
         public override string ToString() => $"Origin: {m_origin}, Dir: {m_direction}";
     }
 }

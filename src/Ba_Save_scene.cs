@@ -80,13 +80,14 @@ public static class Ba_Save_scene {
 	}
 
 	/// <summary>
-	/// The loaded .prs copied to p with its style beside it; p becomes the loaded file.
+	/// The loaded .prs copied to p with its style beside it; p becomes the loaded (and watched) file.
 	/// </summary>
 	public static void saveAs(string p) {
 		if (Path.GetFullPath(p).ToLower() != Path.GetFullPath(ApplicationStatus.LoadedFilename).ToLower())
 			File.Copy(ApplicationStatus.LoadedFilename, p, true);
 		writeBin(p + ".bin");
 		ApplicationStatus.LoadedFilename = p;
+		((Ba_Open_prs)ValroNo.getopenFileBeh()).startCheckUpdate(p);
 		ApplicationStatus.isSaved = true;
 	}
 }

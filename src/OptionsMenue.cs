@@ -81,6 +81,8 @@ public class OptionsMenue : MenueWindow_abstract {
 		settings.saveAs("playerSettings");
 
 		Ba_TextFromCSV.setLanguage((int)lang);
+		// the rebuilt text table lost the loaded scene's name
+		if (ApplicationStatus.LoadedFilename != "") ApplicationStatus.LoadedFilename = ApplicationStatus.LoadedFilename;
 		ValroNo.setPerformance((int)perf);
 		if (screen) {
 			// as preStart sets it

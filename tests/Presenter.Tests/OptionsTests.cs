@@ -47,7 +47,9 @@ public class OptionsTests
 			Harness.StartEditor();
 			bool changed = false;
 			OptionsMenue.screenChanged += (s, e) => changed = true;
-			Harness.Do("button Datei", "button Optionen", "button English", "button 50%", "button 16:9", "button 3", "button 5 s", "button OK", "frames 2");
+			Fixtures.Prs(Harness.Dir + "/yard.prs");
+			ValroNo.getopenFileBeh().openFile(Harness.Dir + "/yard.prs");
+			Harness.Do("frames 5", "button Bearbeiten", "button Datei", "button Optionen", "button English", "button 50%", "button 16:9", "button 3", "button 5 s", "button OK", "frames 2");
 			Assert.True(changed);
 			Assert.Equal(960, Screen.width);
 			Assert.Equal(540, Screen.height);
@@ -61,6 +63,7 @@ public class OptionsTests
 			string screen = Harness.Do("button Options", "screen");
 			Assert.Contains("Window #4 \"Options\"", screen);
 			Assert.Contains("Label \"Window size\"", screen);
+			Assert.Contains("Szene: yard", screen);
 			Harness.Do("button Deutsch", "button Cancel");
 			Assert.Equal(1, Ba_TextFromCSV.currentLanguage);
 			Assert.DoesNotContain("Window #4", Harness.Do("screen"));

@@ -228,6 +228,15 @@ public class SceneFileTests
 			Harness.Do("wait 3");
 			Near(30, 40, At("PO_B_BOXA&0&"));
 			Assert.Equal(Color.green, Col(A));
+			// after save as, the watch follows the new file
+			string copy = Path.Combine(Path.GetDirectoryName(p), "copy.prs");
+			Harness.Do("button Datei", "button Speichern unter...", "type copy", "button Speichern #2");
+			File.WriteAllText(p, File.ReadAllText(p).Replace(";-30;-40;", ";-50;-60;"));
+			Harness.Do("wait 3");
+			Near(30, 40, At("PO_B_BOXA&0&"));
+			File.WriteAllText(copy, File.ReadAllText(copy).Replace(";-30;-40;", ";-70;-80;"));
+			Harness.Do("wait 3");
+			Near(70, 80, At("PO_B_BOXA&0&"));
 		});
 	}
 }

@@ -66,7 +66,10 @@ public static class Host
 		GameObject bgr = GameObject.CreatePrimitive(PrimitiveType.Sphere);
 		bgr.name = "BgrCube";
 		bgr.transform.localScale = Vector3.one * 1500;
-		UnityEngine.Object.DestroyImmediate(bgr.collider);
+		// the sky takes drops from inside: its faces turned inward (the collider shares the mesh); a trigger, so no walker stands on it
+		Mesh sky = bgr.GetComponent<MeshFilter>().sharedMesh;
+		sky.triangles = sky.triangles.Reverse().ToArray();
+		bgr.collider.isTrigger = true;
 		bgr.AddComponent<PresenterObject_Geometry>();
 		GameObject sun = new GameObject("Sun", typeof(Light));
 		sun.light.type = LightType.Directional;
@@ -78,7 +81,6 @@ public static class Host
 		GameObject nightLamp = new GameObject("Lamp_night", typeof(Light));
 		nightLamp.transform.parent = GameObject.Find("Lights_night").transform;
 		nightLamp.active = false;
-		new GameObject("SymbolCollection");
 
 		// The editor's preview rig: an orthographic overlay camera away from the scene.
 		GameObject prev = new GameObject("PreviewCamera", typeof(Camera));
@@ -100,12 +102,12 @@ public static class Host
 		// the backdrop takes every press that misses the planes (top fifth: scrolling, elsewhere: none)
 		Quad("PreviewBlende_bgr", prev, 0, 0, 1.5f, 1, 20, true).transform.localScale = new Vector3(2.7f, 2, 1);
 		Quad("PreviewBlende_symb", prev, 5, 0, 1.5f, 0.4f, 20, true);
-		// the preview lies over the row, behind the backdrop: a hover (layer 9) that leaves an image hits it and hides
-		// it; its mesh is wide, as PresEditmode scales it to (ratio * 0.2, 1, 0.2)
-		GameObject preview = Quad("imgPreview", prev, 0, 0.8f, 1.6f, 1, 9, true);
-		preview.renderer.enabled = false;
-		preview.transform.localScale = new Vector3(0.2f, 1, 0.2f);
-		preview.GetComponent<MeshFilter>().sharedMesh.vertices = new[] { new Vector3(-6.75f, -0.2f, 0), new Vector3(6.75f, -0.2f, 0), new Vector3(6.75f, 0.2f, 0), new Vector3(-6.75f, 0.2f, 0) };
+		// the preview lies over the row; behind it and the backdrop, the row's backdrop on layer 9: a hover that leaves
+		// an image hits it and hides the preview, whatever size PresEditmode gives the preview
+		Quad("imgPreview", prev, 0, 0.8f, 1.6f, 1, 9, false).renderer.enabled = false;
+		Quad("PreviewBlende_row", prev, 0, 0.8f, 1.7f, 1, 9, true).transform.localScale = new Vector3(2.7f, 0.4f, 1);
+		// the symbols' templates (PresenterSymbol) lie in the rig too, at z 0 (the chair LOD takes a world hit's z as the template's)
+		new GameObject("SymbolCollection").transform.position = prev.transform.position + new Vector3(5, 0, 0);
 		GameObject scale = new GameObject("ImgScale");
 		scale.transform.position = prev.transform.position + new Vector3(-1.2f, 0.8f, 1);
 		GameObject drag = new GameObject("DragCube");

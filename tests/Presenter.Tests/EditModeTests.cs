@@ -43,17 +43,20 @@ public class EditModeTests
 		Host.Frames(60);
 		Harness.Do("button " + T("editmode"), "frames 10");
 	}
-	static string Px(Camera c, GameObject g)
+	static string Px(Camera c, Vector3 w)
 	{
-		Vector3 p = c.WorldToScreenPoint(g.collider.bounds.center);
+		Vector3 p = c.WorldToScreenPoint(w);
 		return p.x.ToString("F0", CultureInfo.InvariantCulture) + " " + p.y.ToString("F0", CultureInfo.InvariantCulture);
 	}
 	/// <summary>A symbol part in the main view, or an object of the preview rig.</summary>
-	static string On(string part) { return Px(Camera.main, GameObject.Find(part + "_0")); }
-	static string Rig(GameObject g) { return Px(GameObject.Find("PreviewCamera").camera, g); }
+	static string On(string part) { return Px(Camera.main, GameObject.Find(part + "_0").collider.bounds.center); }
+	static string Rig(GameObject g) { return Px(GameObject.Find("PreviewCamera").camera, g.collider.bounds.center); }
 	static string Rig(string name) { return Rig(GameObject.Find(name)); }
 	static GameObject[] Items() { return GameObject.Find("row_COLOR").GetComponentsInChildren<PresImagePlane>().Select(p => p.gameObject).ToArray(); }
 	static Material Mat(string part) { return GameObject.Find(part + "_0").GetComponent<PresenterObject_Geometry>().P_Material.Base_Material; }
+	/// <summary>The sky above the symbols, below the image row.</summary>
+	static string Sky { get { return Screen.width / 2 + " " + Screen.height * 7 / 10; } }
+	static Material SkyMat { get { return GameObject.Find("BgrCube").renderer.sharedMaterial; } }
 	/// <summary>Left drag from one point to another, resting there past the drag-over delay.</summary>
 	static void Drag(string from, string to) { Harness.Do("mouse " + from, "down 0", "mouse " + to, "wait 1", "up 0"); }
 	static void Near(float expected, float actual) { Assert.InRange(actual, expected - 0.002f, expected + 0.002f); }
@@ -82,12 +85,13 @@ public class EditModeTests
 	{
 		Harness.Run(() =>
 		{
+			Png(Harness.Dir + "/TEXTURES/tall.png", 16, 48);
 			Scene();
-			GameObject preview = GameObject.Find("imgPreview"), a = Items()[0];
+			GameObject preview = GameObject.Find("imgPreview"), a = Items().Last();
 			Harness.Do("mouse " + Rig(a), "wait 1");
 			Assert.True(preview.renderer.enabled);
 			Assert.Same(a.renderer.sharedMaterial.mainTexture, preview.renderer.sharedMaterial.mainTexture);
-			Assert.Contains("Box \"a\"", Harness.Do("screen"));
+			Assert.Contains("Box \"tall\"", Harness.Do("screen"));
 			Harness.Do("mouse " + (Screen.width - 20) + " " + Rig(a).Split(' ')[1], "wait 1");
 			Assert.False(preview.renderer.enabled);
 			Assert.Equal("", EditorMenue.status);
@@ -128,6 +132,14 @@ public class EditModeTests
 			Assert.NotEqual(new Color(0.5f, 0.5f, 0.5f, 1), Mat("box").color);
 			Assert.Contains(Mat("box").color, table.GetPixels());
 			Assert.False(ApplicationStatus.isSaved);
+			// dragged over the box and released over the sky, the colour goes to the sky
+			Color box = Mat("box").color, sky = SkyMat.color;
+			Harness.Do("mouse " + Rig("ColorPlane"), "down 0", "mouse " + On("box"), "wait 1", "mouse " + Sky, "wait 1", "up 0");
+			Assert.Equal(box, Mat("box").color);
+			Assert.NotEqual(sky, SkyMat.color);
+			// at the world origin no symbol's template stands in the way: the ground takes the colour
+			Drag(Rig("ColorTable"), Px(Camera.main, Vector3.up / 2));
+			Assert.Equal(box, GameObject.Find("Ground").renderer.sharedMaterial.color);
 			Color[] before = table.GetPixels();
 			Drag(Rig("ColorPlane"), Rig("ColorTable"));
 			int[] changed = Enumerable.Range(0, before.Length).Where(i => before[i] != table.GetPixels()[i]).ToArray();
@@ -158,7 +170,12 @@ public class EditModeTests
 			Harness.Do("down 0", "up 0", "scroll 1");
 			Near(0.97f * 0.97f, m.GetTextureScale("_MainTex").x);
 
+			Drag(Rig(a), Sky);
+			Assert.Same(a.renderer.sharedMaterial.mainTexture, SkyMat.mainTexture);
+
 			Harness.Do("button " + T("Logo"), "frames 3");
+			Drag(Rig(Items()[0]), Sky);
+			Assert.Null(SkyMat.GetTexture("_LogoTex"));
 			Drag(Rig(Items()[0]), On("box"));
 			Assert.Same(Items()[0].renderer.sharedMaterial.mainTexture, m.GetTexture("_LogoTex"));
 			Assert.Same(a.renderer.sharedMaterial.mainTexture, m.mainTexture);

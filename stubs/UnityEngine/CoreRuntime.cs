@@ -243,6 +243,8 @@ namespace UnityEngine
 			{
 				GameObject go = (GameObject)o;
 				foreach (Transform child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
+				// OnDisable and OnDestroy of every script run while the object still has all its components, then they go.
+				foreach (Behaviour b in go.components.OfType<Behaviour>().ToArray()) Retire(b);
 				foreach (Component c in go.components.ToArray()) if (!(c is Transform)) DestroyNow(c);
 				go.transform.SetParentLocal(null);
 				roots.Remove(go);
@@ -251,18 +253,19 @@ namespace UnityEngine
 			else if (o is Component)
 			{
 				Component c = (Component)o;
-				if (c is Behaviour)
-				{
-					Behaviour b = (Behaviour)c;
-					if (b.state.enabledNow) { b.state.enabledNow = false; Send(b, "OnDisable"); }
-					if (b.state.awoken) Send(b, "OnDestroy");
-					StopCoroutines(b, null);
-				}
+				if (c is Behaviour) Retire((Behaviour)c);
 				c.gameObject.components.Remove(c);
 			}
 			o.destroyed = true;
 			o.OnDestroyInternal();
 			Object.all.Remove(o);
+		}
+		/// <summary>OnDisable and OnDestroy of a script being destroyed, each once; its coroutines end.</summary>
+		static void Retire(Behaviour b)
+		{
+			if (b.state.enabledNow) { b.state.enabledNow = false; Send(b, "OnDisable"); }
+			if (b.state.awoken) { b.state.awoken = false; Send(b, "OnDestroy"); }
+			StopCoroutines(b, null);
 		}
 	}
 }

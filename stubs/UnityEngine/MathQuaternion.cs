@@ -47,7 +47,7 @@ namespace UnityEngine
 
         public static Quaternion Euler(float x, float y, float z)
         {
-            double h = Mathf.Deg2Rad * 0.5;
+            double h = Math.PI / 360; // half a degree, in double: the float Deg2Rad and Rad2Deg would give 180 back as 179.999985
             var qx = new Quaternion((float)Math.Sin(x * h), 0, 0, (float)Math.Cos(x * h));
             var qy = new Quaternion(0, (float)Math.Sin(y * h), 0, (float)Math.Cos(y * h));
             var qz = new Quaternion(0, 0, (float)Math.Sin(z * h), (float)Math.Cos(z * h));
@@ -70,7 +70,7 @@ namespace UnityEngine
             }
             set { this = Euler(value); }
         }
-        static float Wrap(double rad) { float d = (float)(rad * Mathf.Rad2Deg % 360.0); if (d <= 0f) d += 360f; return d >= 360f ? 0f : d; }
+        static float Wrap(double rad) { float d = (float)(rad * (180 / Math.PI) % 360.0); if (d <= 0f) d += 360f; return d >= 360f ? 0f : d; }
 
         public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
         public static Quaternion LookRotation(Vector3 forward, Vector3 up)

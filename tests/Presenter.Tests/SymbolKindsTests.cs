@@ -69,6 +69,7 @@ public class SymbolKindsTests
 			Sym("SP_BB_TREE", new[] { BB }, Part("tree", Box("tree", 1, 0.2f, 2), "BB-tree"));
 			Open(Row("SP_BB_TREE", 0, -2, 0), Row("SP_BB_TREE", 0, -40, 0), Row("SP_BB_TREE", 0, -20, 0));
 			GameObject combined = GameObject.Find("SP_BB_TREE&0&").transform.Find("_combined").gameObject;
+			Near(new Vector3(0, 0, 21.05f), combined.renderer.bounds.center); // around the rows (z 2 to 40), not turned away
 			Mesh m = combined.GetComponent<MeshFilter>().sharedMesh;
 			Assert.Equal(72, m.vertexCount);
 			Assert.Equal(72, m.colors.Length);
@@ -228,7 +229,7 @@ public class SymbolKindsTests
 		{
 			Harness.StartEditor();
 			Sym("SC_HALLE", new string[0], P("wall", "X-wall"));
-			Sym("SP_BB_TREE", new[] { BB }, P("tree", "BB-tree"));
+			Sym("SP_BB_TREE", new[] { BB }, P("tree", "BB-tree", "{\"type\":\"Billboard1\"}"));
 			Sym("S_CHAIR", new string[0], Part("seat", Ribbon("seat", 1300), "C-seat", "{\"type\":\"Animation\",\"clip\":\"turn\"}"));
 			Sym("G_BIG", new string[0], Part("big", Ribbon("big", 2600), "B-big"));
 			Sym("G_OTHER", new string[0], P("other", "O-other"));
@@ -239,6 +240,7 @@ public class SymbolKindsTests
 			string left = string.Join(", ", Object.FindSceneObjectsOfType(typeof(Object)).Where(o => o is RenderTexture || old.Any(n => o.name.ToLower().Contains(n))));
 			if (left != "") throw new System.Exception("left: " + left);
 			Assert.NotNull(GameObject.Find("other_0"));
+			Assert.DoesNotContain("Exception", Harness.Log);
 		});
 	}
 }

@@ -388,6 +388,7 @@ public class Ba_Open_prs : MonoBehaviour, IOpenFile
                     else
                     {
                         UnityEngine.Debug.Log("assetBundle is null: " + _symbPath);
+                        www.Dispose();
                         continue;
                     }
                     // Both the bundle's main asset and the presenter object are named after the
@@ -504,6 +505,7 @@ public class Ba_Open_prs : MonoBehaviour, IOpenFile
             // Files older than 3.1 are ignored here. updateSymboleProps renames them instead.
             if (dateiversion < 3.1f)
             {
+                binStream = null;
                 yield break;
             }
 
@@ -536,6 +538,7 @@ public class Ba_Open_prs : MonoBehaviour, IOpenFile
         WWW www = new WWW(url);
         yield return StartCoroutine(Textout.downloadState(www));
         binStream = new MemoryStream(www.bytes);
+        www.Dispose();
     }
 
     public IEnumerator updateSymboleProps(string filename)

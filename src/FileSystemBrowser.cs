@@ -96,11 +96,13 @@ public class FileSystemBrowser
     try
     {
       // Walks up one backslash-separated level at a time until an existing folder is found, e.g.
-      // "C:\a\b\gone" becomes "C:\a\b". It stops before the first backslash, so a drive root is
-      // never stripped.
-      while (!Directory.Exists(Path.GetFullPath(currentDir)) && currentDir.LastIndexOf("\\") > 0) // full path: Mono maps backslashes of relative paths only when opening
+      // "C:\a\b\gone" becomes "C:\a\b". It stops before the first backslash and at a drive root,
+      // which keeps its backslash ("C:\gone" becomes "C:\", not the drive's current folder "C:").
+      while (!Directory.Exists(Path.GetFullPath(currentDir)) && currentDir.LastIndexOf("\\") > 0 && !currentDir.EndsWith(":\\")) // full path: Mono maps backslashes of relative paths only when opening
       {
         currentDir = currentDir.Remove(currentDir.LastIndexOf("\\"));
+        if (currentDir.EndsWith(":"))
+          currentDir += "\\";
         setCurrentDirectory(currentDir);
       }
       // Create a DirectoryInfo of the directory name specified
@@ -153,6 +155,7 @@ public class FileSystemBrowser
           // Above a drive root there is no parent, so clearing the path switches to the drive list
           // next frame; no selection is raised.
           currentDir = "";
+          GUILayout.EndVertical();
           return false;
         }
         _invoke(currentDir);

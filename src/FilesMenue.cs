@@ -69,8 +69,7 @@ public class FilesMenue : MenueWindow_abstract
 
   internal override void close()
   {
-    // setFileBrowser subscribes again on every mode change, so this removes only one of possibly
-    // several subscriptions.
+    // setFileBrowser keeps a single subscription, which this removes.
     filebrowser.SelectionChanged -= HandleFilebrowserSelectionChanged;
     if (OK != null)
       OK(this, null);
@@ -169,6 +168,7 @@ public class FilesMenue : MenueWindow_abstract
     filebrowser.filePattern = modesTable[mode][3] as string;
     // Modes 7 and up browse folders only.
     filebrowser.mode = mode >= 7 ? FileSystemBrowser.modes.DIRECTORIES_ONLY : FileSystemBrowser.modes.FILES_AND_DIRECTORIES;
+    filebrowser.SelectionChanged -= HandleFilebrowserSelectionChanged;
     filebrowser.SelectionChanged += new EventHandler<MsgArgs1>(HandleFilebrowserSelectionChanged);
   }
 
@@ -188,7 +188,7 @@ public class FilesMenue : MenueWindow_abstract
       case 1:
         if (!checkFile("saveAs"))
           return;
-        settings.setRecentlyOpenFile(fullpath);
+        settings.setRecentlyOpenFile(Path.GetFullPath(path + "/" + stringToEdit + ext));
         modesTable[(int)FileMenueSettings.setting.open][(int)FileMenueSettings.feature.filename] = stringToEdit;
         modesTable[(int)FileMenueSettings.setting.player][(int)FileMenueSettings.feature.filename] = stringToEdit;
         modesTable[(int)FileMenueSettings.setting.screenshot][(int)FileMenueSettings.feature.filename] = stringToEdit;
@@ -198,7 +198,7 @@ public class FilesMenue : MenueWindow_abstract
       case 0:
         if (!checkFile("open"))
           return;
-        settings.setRecentlyOpenFile(fullpath);
+        settings.setRecentlyOpenFile(Path.GetFullPath(path + "/" + stringToEdit + ext));
         modesTable[(int)FileMenueSettings.setting.save][(int)FileMenueSettings.feature.filename] = stringToEdit;
         modesTable[(int)FileMenueSettings.setting.save][(int)FileMenueSettings.feature.path] = path;
         modesTable[(int)FileMenueSettings.setting.player][(int)FileMenueSettings.feature.filename] = stringToEdit;

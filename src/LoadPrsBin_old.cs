@@ -199,8 +199,9 @@ public class LoadPrsBin_old : MonoBehaviour
 				{
 					GameObject original = (GameObject)UnityEngine.Object.Instantiate(this.assetBundles[text2].mainAsset as GameObject);
 					original.name = keyValuePair.Key;
+					aLodspSym = new GameObject(original.name).AddComponent<PresenterSymbolObject>();
+					yield return base.StartCoroutine(((PresenterSymbolObject)aLodspSym).Init(original, values));
 					this.po.Add(keyValuePair.Key, aLodspSym);
-					UnityEngine.Object.DestroyImmediate(original, true);
 					newObjects++;
 				}
 				else
@@ -223,13 +224,15 @@ public class LoadPrsBin_old : MonoBehaviour
 							www.Dispose();
 							original.name = keyValuePair.Key;
 
+							aLodspSym = new GameObject(original.name).AddComponent<PresenterSymbolObject>();
+							yield return base.StartCoroutine(((PresenterSymbolObject)aLodspSym).Init(original, values));
 							this.po.Add(keyValuePair.Key, aLodspSym);
-							UnityEngine.Object.DestroyImmediate(original, true);
 							newObjects++;
 						}
 						else
 						{
 							Debug.Log("assetBundle is null: " + text2);
+							www.Dispose();
 							continue;
 						}
 					}

@@ -163,6 +163,8 @@ public class PlayerLib : MonoBehaviour
 		 catch (Exception e)
 		 {
 			UnityEngine.Debug.Log("ERROR on Zip: "+e.Message);
+			exit();
+			return;
 		 }
 		 p_Exited(null,new EventArgs());
 		 

@@ -126,7 +126,9 @@ public class ComponentTests
 			long at = bw.BaseStream.Position;
 			long[] off = new long[4];
 			foreach (long o in off) bw.Write(o);
-			off[1] = bw.BaseStream.Position; bw.Write("objects"); bw.Write(1);
+			off[1] = bw.BaseStream.Position; bw.Write("objects"); bw.Write(2);
+			bw.Write("Z_BOX&0&"); bw.Write(1); bw.Write(18);
+			foreach (float v in new float[] { 2, 3, 0, 1, 1, 1, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, -1, 0 }) bw.Write(v);
 			bw.Write("viewpoint&0&"); bw.Write(2); bw.Write(18);
 			for (int r = 0; r < 2; r++)
 				foreach (float v in new float[] { -10 - 20 * r, -20, 1, 1, 1, 1, 30, 0, 0, 1, 0, 0, 0, 0, 1, 0, -1, 0 }) bw.Write(v);
@@ -148,10 +150,13 @@ public class ComponentTests
 		{
 			Harness.StartPlayer();
 			Fixtures.Bundle(Fixtures.SymbolPath(Harness.Dir, "viewpoint"), Fixtures.Node("viewpoint", null, null));
+			Fixtures.Bundle(Fixtures.SymbolPath(Harness.Dir, "Z_BOX"), Fixtures.Node("Z_BOX", null, null, null,
+				Fixtures.Node("body", Fixtures.BoxMesh("body", 1, 1, 1), new[] { "holz" })), Fixtures.Material("holz", "Presenter_System/Diffuse", 1, 1, 1));
 			WriteOldBin("old.bin", "2.00");
 			new GameObject().AddComponent<LoadPrsBin_old>().openBin("old.bin");
 			Host.Frames(10);
 			Assert.Contains("end updateSymbols old.bin", Harness.Log);
+			Assert.Contains("| material holz&Z_BOX0 shader Hidden/Presenter_System/Diffuse _Color RGBA(1.000, 0.000, 0.000", Harness.Do("objects PO_Z_BOX"));
 			Assert.Contains("Camera Main Camera at (30.0, 1.7, 20.0) heading 330.0", Harness.Do("button Standpunkte", "button Standpunkte", "screen"));
 			WriteOldBin("old1.bin", "1.00");
 			new GameObject().AddComponent<LoadPrsBin_old>().openBin("old1.bin");

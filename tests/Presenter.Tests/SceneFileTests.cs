@@ -198,15 +198,16 @@ public class SceneFileTests
 	{
 		Harness.Run(() =>
 		{
-			Harness.StartEditor();
-			Scene();
-			Open();
 			string bin = Path.Combine(Harness.Dir, "OUTPUT/styles/old.bin");
 			using (BinaryWriter bw = new BinaryWriter(File.Create(bin)))
 			{
 				bw.Write("pepPRESENTER binFile"); bw.Write("Presenter:3.0"); bw.Write("h"); bw.Write(4);
 				for (int i = 0; i < 4; i++) bw.Write(0L);
 			}
+			File.Copy(bin, Path.Combine(Harness.Dir, "presenterplayer.bin")); // opened (and not applied) at the start
+			Harness.StartEditor();
+			Scene();
+			Open();
 			Drop(A, Functions.SET_COLOR, Color.green);
 			Harness.Do("button Datei", "button Stil importieren", "type old", "button Stil importieren #2", "frames 5");
 			Assert.False(File.Exists(bin));

@@ -39,7 +39,11 @@ public class APresenterObject : MonoBehaviour
                 if (p_material != null)
                     p_material.DnDTexture = value;
                 else
+                {
+                    if (renderer.sharedMaterial == null)
+                        renderer.sharedMaterial = new Material(PRES_Material.defaultShader);
                     renderer.sharedMaterial.mainTexture = value.Base_Texture2D;
+                }
             }
         }
     }

@@ -108,7 +108,7 @@ public class PRES_Texture2D : WRAPPER_Texture2D {
         name=tex.name;
         fileName=tex.name;
         uniqueId=fileName + filenameSeparator[0]+ imgDataBytes.Length.ToString();
-        
+        setImageData();
 	}
 
     /// <summary>
@@ -227,11 +227,10 @@ public class PRES_Texture2D : WRAPPER_Texture2D {
 
         //only works with filename loaded from csv like: e.g. filename.png@lwt:34535523
         //fullfills a security mechanism: check for file change since last execution
-        uniqueId=getUniqueID(fileName);
+        uniqueId=getUniqueID(filename);
 
-        // getUniqueID never returns an empty string, so a missing file still reaches ReadAllBytes
-        // and throws.
-        if (uniqueId!="") {
+        // A missing file is not read, so the texture stays blank.
+        if (File.Exists(filename)) {
             name=filename;
             imgDataBytes=File.ReadAllBytes(filename);
             setImageData();
@@ -272,6 +271,7 @@ public class PRES_Texture2D : WRAPPER_Texture2D {
     /// Attention!!! orgiginal texture will not be destroyed
     /// </summary>
     public void replaceContent(String filéname) {
+        fileName=filéname;
         downloadImg(filéname);
     }
 

@@ -184,9 +184,9 @@ public class  WRAPPER_Texture2D : ScriptableObject {
     /// </summary>
     public virtual Int32 height {
         get { return texture2D.height; }
-        // The setter writes straight to the wrapped texture's height; use Resize to change the
-        // real dimensions.
-        set { texture2D.height = value; }
+        // The engine's texture has no height setter, so the setter resizes; as with Resize, the
+        // pixels are discarded.
+        set { texture2D.Resize(texture2D.width, value); }
     }
 
     /// <summary>
@@ -222,9 +222,9 @@ public class  WRAPPER_Texture2D : ScriptableObject {
     /// </summary>
     public virtual Int32 width {
         get { return texture2D.width; }
-        // The setter writes straight to the wrapped texture's width; use Resize to change the real
-        // dimensions.
-        set { texture2D.width = value; }
+        // The engine's texture has no width setter, so the setter resizes; as with Resize, the
+        // pixels are discarded.
+        set { texture2D.Resize(value, texture2D.height); }
     }
 
     /// <summary>

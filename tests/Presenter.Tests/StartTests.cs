@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -13,6 +14,17 @@ public class StartTests
 			Assert.Equal(Ba_Register.RegisterResult.PLAYER, ValroNo.registerType);
 			Assert.IsType<PlayerMenue>(ValroNo.getMenueBeh());
 			Assert.Contains("open: presenterplayer.bin", Harness.Do("screen"));
+		});
+	}
+
+	[Fact]
+	public void StartWithoutTheSplashImageStillLoadsLevelOne()
+	{
+		Harness.Run(() =>
+		{
+			File.Delete(Path.Combine(Harness.Dir, "playerSplash.jpg"));
+			Harness.StartPlayer();
+			Assert.Equal(1, Application.loadedLevel);
 		});
 	}
 }

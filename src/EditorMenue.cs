@@ -355,8 +355,10 @@ public class EditorMenue : MonoBehaviour, IMenue
             return new Rect(EditorMenue.GUIRect.BasisPos.x - 15, EditorMenue.GUIRect.BasisPos.y - this.heigth, r.xMax, Screen.height);
         }
 
-        Texture hideIcon = Resources.Load("Icons/vorwaerts") as Texture;
-        Texture showIcon = Resources.Load("Icons/zurueck") as Texture;
+        // Loaded on the first run, because Resources.Load is not allowed while a MonoBehaviour is
+        // being constructed.
+        Texture hideIcon;
+        Texture showIcon;
         public GUIDragButton(Vector2 basisPos, GUISkin skin)
             : base(basisPos, skin.button.fixedHeight, skin.button.fixedWidth)
         {
@@ -395,30 +397,36 @@ public class EditorMenue : MonoBehaviour, IMenue
                 activeButton = -1;
             }
             GUI.Box(rAll,"");
+            if (hideIcon == null)
+            {
+                hideIcon = Resources.Load("Icons/vorwaerts") as Texture;
+                showIcon = Resources.Load("Icons/zurueck") as Texture;
+            }
             this.show = GUI.Toggle(new Rect(EditorMenue.GUIRect.BasisPos.x - 15, EditorMenue.GUIRect.BasisPos.y - this.heigth, r.width, r.height-5), this.show, this.show?hideIcon:showIcon, GUI.skin.label);
+            // One step a frame (on Repaint, not on every GUI event).
+            int step = Event.current.type == EventType.Repaint ? Mathf.CeilToInt(170.0f * Time.smoothDeltaTime) : 0;
             if (show)
             {
                 // This slides the panel toward its open x (Screen.width - 170) or its hidden x
-                // (Screen.width) at about 170 px/s. Steps are rounded up, so the panel overshoots
-                // and oscillates by a pixel or more around the target instead of settling.
+                // (Screen.width) at about 170 px/s. Steps are rounded up and stop at the target.
                 if (EditorMenue.GUIRect.BasisPos.x > Screen.width - 170)
                 {
-                    EditorMenue.GUIRect.BasisPos.x -= Mathf.CeilToInt(170.0f * Time.smoothDeltaTime);
+                    EditorMenue.GUIRect.BasisPos.x = Mathf.Max(Screen.width - 170, EditorMenue.GUIRect.BasisPos.x - step);
                 }
                 else
                 {
-                    EditorMenue.GUIRect.BasisPos.x += Mathf.CeilToInt(170.0f * Time.smoothDeltaTime);
+                    EditorMenue.GUIRect.BasisPos.x = Mathf.Min(Screen.width - 170, EditorMenue.GUIRect.BasisPos.x + step);
                 }
             }
             else
             {
                 if (EditorMenue.GUIRect.BasisPos.x < Screen.width)
                 {
-                    EditorMenue.GUIRect.BasisPos.x += Mathf.CeilToInt(170.0f * Time.smoothDeltaTime);
+                    EditorMenue.GUIRect.BasisPos.x = Mathf.Min(Screen.width, EditorMenue.GUIRect.BasisPos.x + step);
                 }
                 else
                 {
-                    EditorMenue.GUIRect.BasisPos.x -= Mathf.CeilToInt(170.0f * Time.smoothDeltaTime);
+                    EditorMenue.GUIRect.BasisPos.x = Mathf.Max(Screen.width, EditorMenue.GUIRect.BasisPos.x - step);
                 }
             }
             // This resets the row counter after the header rows, so tool buttons are numbered from
@@ -600,8 +608,8 @@ public class EditorMenue : MonoBehaviour, IMenue
                         if (animLogo)
                         {
                             // Removing _noAUTO_ANIM from the shader name turns on the animating
-                            // variant. Switching off restores origShadername, which also drops any
-                            // transparency shader that was set.
+                            // variant. Switching off restores origShadername, or while transparent
+                            // puts the suffix back (a layered shader has none).
                             dropMaterial.shader = Shader.Find(dropMaterial.shader.name.Replace("_noAUTO_ANIM", ""));
                             dropMaterial.SetVector("_AnimLogo", new Vector4(xAnimLogo, yAnimLogo,0,0));
                             
@@ -609,7 +617,10 @@ public class EditorMenue : MonoBehaviour, IMenue
                         else
                         {
                             dropMaterial.SetVector("_AnimLogo", Vector4.zero);
-                            dropMaterial.shader = Shader.Find(dropMaterial.origShadername);
+                            if (!isTransparent)
+                                dropMaterial.shader = Shader.Find(dropMaterial.origShadername);
+                            else if (layer == 0 && dropMaterial.origShadername.EndsWith("_noAUTO_ANIM"))
+                                dropMaterial.shader = Shader.Find(dropMaterial.shader.name + "_noAUTO_ANIM");
                         }
 
                         change = true;
@@ -801,7 +812,9 @@ public class EditorMenue : MonoBehaviour, IMenue
             string shader = dropMaterial.shader.name;
             repeatLogo = dropMaterial.GetVector("_WrapLogo").x > 1;
             logoAlpha = Mathf.Approximately(dropMaterial.GetFloat("_LogoAlpha"), 0);
-            animLogo = !shader.Contains("_noAUTO_ANIM");
+            // The animating variant also serves a texture animation, so the logo's own vector is
+            // checked too.
+            animLogo = !shader.Contains("_noAUTO_ANIM") && dropMaterial.GetVector("_AnimLogo").sqrMagnitude != 0;
             float f = dropMaterial.GetVector("_AnimLogo").x;
             // The stored x is written as -x*|x| (see the _AnimLogo write in the logo options), so
             // it is inverted here: sqrt(|f|) with the opposite sign. Example: stored -4 gives back

@@ -57,9 +57,10 @@ public class MB_DragNDrop : MonoBehaviour {
 		}
 		private Texture _mainTex;
 		/// <summary>
-		/// Loaded once per payload from a Resources folder and shown while the owner is disabled.
+		/// Loaded from a Resources folder on the first disable, not while a MonoBehaviour is built, and
+		/// shown while the owner is disabled.
 		/// </summary>
-		private Texture disableTex = Resources.Load("Icons/dndDisabled") as Texture;
+		private Texture disableTex;
 		public bool isDisabled=false;
 
 		//the constructors
@@ -85,6 +86,7 @@ public class MB_DragNDrop : MonoBehaviour {
 			if(b&&!isDisabled&&owner!=null) {
 				// The owner is set by setDnDObject; the tool panel's payloads have none and show nothing.
 				_mainTex=owner.renderer.sharedMaterial.mainTexture;
+				if(disableTex==null) disableTex=Resources.Load("Icons/dndDisabled") as Texture;
 				owner.renderer.sharedMaterial.mainTexture=disableTex;
 				isDisabled=true;
 				}
@@ -156,10 +158,11 @@ public class MB_DragNDrop : MonoBehaviour {
 
 	/// <summary>
 	/// Takes over the dropped payload itself, so it now belongs to this object and is re-enabled
-	/// here.
+	/// here; this component's function follows the payload's.
 	/// </summary>
 	public void setDnDObject(DnDObject dragObject) {
 		this.dndObject=dragObject;	
+		this.fkt=dragObject.Function;
 		this.dndObject.Owner=this.gameObject;
 		this.dndObject.isDisabled=false;
 

@@ -295,7 +295,7 @@ public class PRES_Material  : WRAPPER_Material {
 			}
 			if (mat.HasProperty("_AnimTex"))
 			{
-				if (mat.GetVector("_AnimLogo").sqrMagnitude == 0f || mat.GetVector("_AnimTex").sqrMagnitude == 0f) shadername += "_noAUTO_ANIM";
+				if (mat.GetVector("_AnimLogo").sqrMagnitude == 0f && mat.GetVector("_AnimTex").sqrMagnitude == 0f) shadername += "_noAUTO_ANIM";
 			}
 		}
 		// If no variant with that exact name exists, Shader.Find returns null.
@@ -509,6 +509,7 @@ public class PRES_Material  : WRAPPER_Material {
 			// becomes the base undo level.
 			undoHandler.UndoObject = (tempMat != null ?tempMat.duplicate() : duplicate());
 		}
+		if (tempMat != null) UnityEngine.Object.Destroy(tempMat.Base_Material, 0);
 		tempMat = null;
 		switch (dragObject.Function)
 		{

@@ -92,7 +92,7 @@ public class ToolPanelTests
 			Drag("Shadow on/off", OnScreen("body_0"));
 			Assert.Equal("Presenter/Clear", Mat("shd_box_0").shader.name);
 			Assert.False(ApplicationStatus.isSaved);
-			Assert.Equal("Hidden/Presenter_System/Diffuse_noAUTO_ANIM", Mat("body_0").shader.name);
+			Assert.Equal("Hidden/Presenter_System/Diffuse", Mat("body_0").shader.name);
 			Drag("Shadow on/off", OnScreen("body_0"));
 			Assert.Equal("Presenter/Shadow", Mat("shd_box_0").shader.name);
 		});
@@ -111,11 +111,11 @@ public class ToolPanelTests
 			Assert.Equal(0f, ShowHidden());
 			Assert.Equal("Presenter/Clear", Mat("body_0").shader.name);
 			Drag("Visibility on/off", box);
-			Assert.Equal("Hidden/Presenter_System/Diffuse_noAUTO_ANIM", Mat("body_0").shader.name);
+			Assert.Equal("Hidden/Presenter_System/Diffuse", Mat("body_0").shader.name);
 			// let go over the sky: nothing is dropped, and a later click on the box does not drop it either
 			Drag("Visibility on/off", new Vector3(box.x, Screen.height - 200, 0));
 			Harness.Do("mouse " + box.x + " " + box.y, "down 0", "up 0", "frames 2");
-			Assert.Equal("Hidden/Presenter_System/Diffuse_noAUTO_ANIM", Mat("body_0").shader.name);
+			Assert.Equal("Hidden/Presenter_System/Diffuse", Mat("body_0").shader.name);
 			Assert.False(PresEditmode.drag);
 		});
 	}
@@ -136,8 +136,9 @@ public class ToolPanelTests
 			Assert.Equal(new Vector4(-9, 4, 0, 0), m.GetVector("_AnimLogo"));
 			Assert.False(ApplicationStatus.isSaved);
 			Assert.True(ColorTable.materials["box_mat&B_box0"].isChanged);
+			// switched off, the texture animation (_AnimTex) keeps the animating variant
 			Harness.Do("button Animate logo");
-			Assert.Equal("Hidden/Presenter_System/Diffuse_noAUTO_ANIM", m.shader.name);
+			Assert.Equal("Hidden/Presenter_System/Diffuse", m.shader.name);
 		});
 	}
 
@@ -150,12 +151,17 @@ public class ToolPanelTests
 			Drag("Transparency and layer", OnScreen("body_0"));
 			Material m = Mat("body_0");
 			Harness.Do("button Transparent", "slider Transparency 0.4");
-			Assert.Equal("Hidden/Presenter_System/Transparent/Diffuse_noAUTO_ANIM", m.shader.name);
+			Assert.Equal("Hidden/Presenter_System/Transparent/Diffuse", m.shader.name);
 			Assert.Equal(0.4f, m.GetFloat("_Opacity"));
+			// the logo animation switched on and off again keeps the transparency
+			Drag("Logo properties", OnScreen("body_0"));
+			Harness.Do("button Animate logo", "button Animate logo");
+			Assert.Equal("Hidden/Presenter_System/Transparent/Diffuse", m.shader.name);
+			Drag("Transparency and layer", OnScreen("body_0"));
 			Harness.Do("slider Layer -1.5", "frames 1");
 			Assert.Equal("Presenter_3/Special/Layered_Transparent_-1", m.shader.name);
 			Harness.Do("button Transparent");
-			Assert.Equal("Hidden/Presenter_System/Diffuse_noAUTO_ANIM", m.shader.name);
+			Assert.Equal("Hidden/Presenter_System/Diffuse", m.shader.name);
 			Assert.Equal(1f, m.GetFloat("_Opacity"));
 		});
 	}

@@ -170,7 +170,7 @@ public class ColorTable : MonoBehaviour {
     "127,	191,	255",
     "0,	102,	204",
     "102,	153,	204",
-    "0, 15, 78",
+    "0,	76,	153",
     "76,	114,	153",
     "0,	63,	127",
     "63,	95,	127",
@@ -390,6 +390,7 @@ public class ColorTable : MonoBehaviour {
 						materials.Add(name,pr);
 					}
 				}
+				bundle.Dispose();
 			} 
 		}
 	}

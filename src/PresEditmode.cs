@@ -404,11 +404,12 @@ public class PresEditmode : MonoBehaviour
             {
                 lastRayCollID = apso.setSymbolToId(ref dropHit, ray);
                 // setSymbolToId may clear the hit's collider when the ray missed every sub-part;
-                // the cast then goes on past this object.
+                // the cast then goes on past this object, and that cast decides apso.
                 if (dropHit.collider == null)
                 {
                     shotCount++;
                     castSymbol(new Ray(p + ray.direction.normalized * 0.0001f, ray.direction), shotCount);
+                    return;
                 }
                 else
                     apso = dropHit.collider.GetComponent<PresenterObject_Geometry>();
@@ -473,7 +474,7 @@ public class PresEditmode : MonoBehaviour
                 // lerpTo runs over 0..6 across 16 cells and indexes maincolors, which has 7
                 // entries so Ceil never goes out of range.
                 float lerpTo = ((float)i / cArray.Length) * (6);
-                cArray[i] = Vector4.Lerp(maincolors[(int)Mathf.Floor(lerpTo)], maincolors[(int)Mathf.Ceil(lerpTo)], (lerpTo * 6) % 1);
+                cArray[i] = Vector4.Lerp(maincolors[(int)Mathf.Floor(lerpTo)], maincolors[(int)Mathf.Ceil(lerpTo)], lerpTo % 1);
             }
             ColorTableTex.SetPixels(cArray);
         }

@@ -160,6 +160,7 @@ public class PresImagePlane : APresenterObject, IPresRowable
         // The texture is destroyed together with the plane, so a texture from this plane must not
         // be used elsewhere after destroy.
         DestroyImmediate(renderer.sharedMaterial.mainTexture, true);        
+        Destroy(material, 0f);
         Destroy(gameObject,0f);
     }
 

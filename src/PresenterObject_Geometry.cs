@@ -6,6 +6,7 @@ using Utils;
 using Enums;
 using static MB_DragNDrop;
 using System.Collections;
+using System.Globalization;
 
 /// <summary>
 /// class PresenterObject_Geometry
@@ -85,7 +86,7 @@ public class PresenterObject_Geometry : APresenterObject, IDropable
                     float[] ff = new float[ss.Length - 1];
                     for (int i =0; i < ff.Length; i++)
                     {
-                        ff[i] = float.Parse(ss[i+1]);
+                        ff[i] = float.Parse(ss[i+1], CultureInfo.InvariantCulture);
                     }
                     animColorDic.Add(ss[0], ff);
                 }

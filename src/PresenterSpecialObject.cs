@@ -217,10 +217,10 @@ public class PresenterSpecialObject : PresenterSymbolObject {
         Array.Sort<int[]>(iArray, iSort);
         int ial = iArray.Length;
 
-        // Clamping to the entry count keeps ial / optimizeval at least 1 whenever there are
-        // entries. With 100 entries and a value of 4, the coroutine yields after every 25
-        // instances.
-        optimizeval = Mathf.Min(ial, optimizeval);
+        // Clamping to the entry count keeps ial / optimize at least 1 whenever there are
+        // entries; the field keeps its value for later sorts. With 100 entries and a value of 4,
+        // the coroutine yields after every 25 instances.
+        int optimize = Mathf.Min(ial, optimizeval);
         for (int i = 0; i < ial; i++) {
             int v = iArray[i][0];
             int offset = iArray[i][5];
@@ -232,7 +232,7 @@ public class PresenterSpecialObject : PresenterSymbolObject {
                 tris[index] = iArray[i][j] + (v*offset);
                 index++;
             }
-            if ((i % (ial /optimizeval)) == 0) {
+            if ((i % (ial /optimize)) == 0) {
                 yield return 0;
             }
         }
@@ -323,15 +323,14 @@ public class PresenterSpecialObject : PresenterSymbolObject {
 
         /// <summary>
         /// Distances are cached per instance index for the length of one sort. The comparison is y
-        /// minus x, so larger squared distances sort first.
+        /// against x, so larger squared distances sort first and equal ones compare as 0.
         /// </summary>
         public int Compare(int[] x, int[] y) {
             Vector3 camPosition = FPSWalker.camPosition;
             //squared-dist needed (more efficient); * 10 because of integer
             if (distArray[x[0]] == 0) distArray[x[0]] = ((x[2] - camPosition.x * 10) * (x[2] - camPosition.x * 10) + (x[3] - camPosition.y * 10) * (x[3] - camPosition.y * 10) + (x[4] - camPosition.z * 10) * (x[4] - camPosition.z*10));
             if (distArray[y[0]] == 0) distArray[y[0]] = ((y[2] - camPosition.x * 10) * (y[2] - camPosition.x * 10) + (y[3] - camPosition.y * 10) * (y[3] - camPosition.y * 10) + (y[4] - camPosition.z * 10) * (y[4] - camPosition.z*10));
-            // Sign returns 1 for a zero difference, so equal distances never compare as 0.
-            return (int)Mathf.Sign(distArray[y[0]] - distArray[x[0]]);
+            return distArray[y[0]].CompareTo(distArray[x[0]]);
         }
     }
 

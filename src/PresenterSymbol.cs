@@ -367,7 +367,10 @@ public class PresenterSymbol : MonoBehaviour
 	public void destroyLoD()
 	{
 		foreach (GameObject c in LoDCams)
+		{
+			DestroyImmediate(c.GetComponent<Camera>().targetTexture, true);
 			DestroyImmediate(c, true);
+		}
 
 		OptionsMenue.screenChanged -= OptionsMenue_screenChanged;
 	}

@@ -50,6 +50,7 @@ public class PresenterSymbolObject : APresenterSymbolObject
 					DestroyImmediate(m, true);
 
 			meshMatDic.Clear();
+			MeshList.Clear();
 
 		}
 		else
@@ -68,10 +69,11 @@ public class PresenterSymbolObject : APresenterSymbolObject
 			material = presenterSymbolGeometry.P_Material;
 				
 			bool hasConstZ = presenterSymbolGeometry.hasConstZ;
+			usedLOD = -1;
 			if (ps.useLOD_enabled)
 			{
 				// LOD 1 is used only with more than one copy and over 5000 vertices in total; LOD
-				// 2 applies when one geometry alone passes 500000 vertices, whatever the other
+				// 2 applies to each geometry that alone passes 500000 vertices, whatever the other
 				// settings are.
 				if (transforms.Length > LodBorder && ps.getVertexCount() * transforms.Length > 5000)
 					usedLOD = 1;
@@ -209,8 +211,10 @@ public class PresenterSymbolObject : APresenterSymbolObject
 
 		}
 		
+		_currGeom = null;
 		ps.setScaleAndCollider();
-		if (usedLOD > 0)
+		// LOD meshes are built when the last geometry uses LOD or any geometry was drawn at LOD 2.
+		if (usedLOD > 0 || meshMatDic.Count > 0)
 		{
 			Dictionary<Mesh, Material> lodMats = ps.getLoDMeshes();
 			foreach (Mesh lodmesh in lodMats.Keys)
@@ -341,7 +345,7 @@ public class PresenterSymbolObject : APresenterSymbolObject
 				poL.mesh = meshes[meshIndex];
 			
 			poL.transform = transforms[i] * offset;
-			if (_currGeom.isBillboard)
+			if (_currGeom != null && _currGeom.isBillboard)
 			{
 				poL.transform = Matrix4x4.TRS(getPositionFromTransforms(i), Quaternion.Euler(270, 0, 0), Vector3.one);
 			}
@@ -352,12 +356,10 @@ public class PresenterSymbolObject : APresenterSymbolObject
 				poL.transform *= Matrix4x4.Scale(new Vector3(Mathf.Abs(scaleVecs[i].x), scaleVecs[i].y, scaleVecs[i].z));
 
 			verts += meshes[meshIndex].vertexCount;
-			// Any copy placed below 0.01 height flags its whole sub-mesh as mirror-on-ground; the
-			// flag resets with each new sub-mesh.
-			yFlag |= getPositionFromMatrix(transforms[i]).y * 1000 < 10f;
 			// When adding this copy would pass the vertex limit, the collected batch is closed
 			// first and this copy starts the next one, so the count restarts at its own vertices.
-			if (verts > maxVerCount)
+			// An empty batch is never closed.
+			if (verts > maxVerCount && cInstance.Count > 0)
 			{
 				arr.Add(cInstance.ToArray(typeof (CombineInstance)));
 				y.Add(yFlag);
@@ -366,6 +368,9 @@ public class PresenterSymbolObject : APresenterSymbolObject
 				verts = meshes[meshIndex].vertexCount;
 				sublist++;
 			}
+			// Any copy placed below 0.01 height flags its whole sub-mesh as mirror-on-ground; the
+			// flag resets with each new sub-mesh.
+			yFlag |= getPositionFromMatrix(transforms[i]).y * 1000 < 10f;
 
 			cInstance.Add(poL);
 		}

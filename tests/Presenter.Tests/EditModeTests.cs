@@ -149,6 +149,29 @@ public class EditModeTests
 	}
 
 	[Fact]
+	public void ADropThroughAGapOfALargeSymbolOntoASceneWallEndsTheDrag()
+	{
+		Harness.Run(() =>
+		{
+			Harness.StartEditor();
+			// a large symbol (over 5000 vertices: a ray box) with a gap between two walls, and behind it a scene wall
+			System.Func<string, int, string> wall = (n, x) => Fixtures.Node(n, "{\"name\":\"" + n + "\",\"vertices\":[[" + x + ",0,0],[" + (x + 1) + ",0,0],[" + (x + 1)
+				+ ",0,1],[" + x + ",0,1]," + string.Join(",", Enumerable.Repeat("[" + x + ",0,0]", 2600)) + "],\"triangles\":[0,2,1,0,3,2]}", new[] { "G-" + n });
+			Fixtures.Bundle(Fixtures.SymbolPath(Harness.Dir, "G_GATE"), Fixtures.Node("G_GATE", null, null, null, wall("left", 0), wall("right", 2)));
+			Fixtures.Bundle(Fixtures.SymbolPath(Harness.Dir, "SC_WALL"), Fixtures.Node("SC_WALL", null, null, null,
+				Fixtures.Node("back", Fixtures.BoxMesh("back", 6, 6, 6), new[] { "W-back" }, "\"collider\":\"mesh\"")));
+			Fixtures.Prs(Harness.Dir + "/g.prs", "G_GATE;1;0;0;0;1;0;0;0;1;-1.6;-1.3;1;1;1;1;0;0", "SC_WALL;1;0;0;0;1;0;0;0;1;2;2;0;1;1;1;0;0");
+			((Ba_Open_prs)ValroNo.getopenFileBeh()).openFile("g.prs");
+			Host.Frames(60);
+			Harness.Do("button " + T("editmode"), "frames 10");
+			Vector3 gap = GameObject.Find("PO_G_GATE&0&").GetComponent<PresenterSymbolObject>().transforms[0].MultiplyPoint3x4(new Vector3(1.5f, 0, 0.5f));
+			Drag(Rig("ColorTable"), Px(Camera.main, gap));
+			Assert.False(PresEditmode.drag);
+			Assert.DoesNotContain("Exception", Harness.Log);
+		});
+	}
+
+	[Fact]
 	public void TexturesAndLogosDropThenWheelAndButtonsScaleAndMoveThemUntilALeftClick()
 	{
 		Harness.Run(() =>

@@ -170,7 +170,8 @@ public class SymbolKindsTests
 			Sym("G_BIG", new string[0], Part("big", Ribbon("big", 2600), "B-big"));
 			Sym("S_CHAIR", new string[0], Part("seat", Ribbon("seat", 1300), "C-seat"));
 			Sym("T_DESK", new string[0], Part("desk", Ribbon("desk", 2500), "D-desk"));
-			Open(new[] { Row("G_BIG", 0, 0, 0), Row("G_BIG", -5, 0, 0), Row("S_CHAIR", 0, 10, 0), Row("S_CHAIR", -2, 10, 0) }
+			Sym("G_TREE", new[] { BB }, Part("trunk", Ribbon("trunk", 2600), "T-trunk"), Part("leaf", Box("leaf", 0.02f, 0.02f, 0.02f), "BB-tree"));
+			Open(new[] { Row("G_BIG", 0, 0, 0), Row("G_BIG", -5, 0, 0), Row("S_CHAIR", 0, 10, 0), Row("S_CHAIR", -2, 10, 0), Row("G_TREE", 0, 30, 0, 1, 90) }
 				.Concat(Enumerable.Range(0, 100).Select(i => Row("T_DESK", i, 20, 0))).ToArray());
 			GameObject ray = GameObject.Find("PO_G_BIG&0&").transform.Find("cubus_0").gameObject;
 			Assert.Equal(21, ray.layer);
@@ -189,6 +190,16 @@ public class SymbolKindsTests
 			Transform desk = GameObject.Find("PO_T_DESK&0&").transform;
 			Assert.Null(desk.Find("desk_0"));
 			Assert.NotNull(desk.Find("front_0"));
+			// the ray box of a turned row turns with it, though the symbol's last part is a billboard
+			Vector3 trunk = MeshOf("trunk_0").bounds.center, box = GameObject.Find("PO_G_TREE&0&").transform.Find("cubus_0").GetComponent<MeshFilter>().sharedMesh.bounds.center;
+			Assert.True((trunk - box).magnitude < 0.1f, trunk + " " + box);
+			F.Prs(Utils.ApplicationStatus.LoadedFilename, Row("T_DESK", 0, 20, 0), Row("S_CHAIR", 0, 10, 0), Row("S_CHAIR", -2, 10, 0));
+			ValroNo.getInstance().GetComponent<Ba_Open_prs>().updateFile();
+			Host.Frames(10);
+			Assert.NotNull(desk.Find("desk_0")); // one desk alone is no longer at LOD 2
+			RenderTexture[] rts = GameObject.Find("S_CHAIR&0&").GetComponentsInChildren<Camera>().Select(c => c.targetTexture).ToArray();
+			Po<PresenterSymbolObject>("S_CHAIR").destroyPO();
+			Assert.All(rts, t => Assert.True(t == null)); // the LoD faces' render textures go with the symbol
 		});
 	}
 
@@ -201,7 +212,8 @@ public class SymbolKindsTests
 			Sym("G_ANIM", new string[0], P("spin", "A-spin", "{\"type\":\"Animation\",\"clip\":\"turn\"}"),
 				P("lamp_NONE_ANIM_NIGHT", "A-lamp", "{\"type\":\"Animation\",\"clip\":\"blink\"}"));
 			Directory.CreateDirectory(Path.Combine(Harness.Dir, "Data/Symbole_3/animColorData"));
-			File.WriteAllText(Path.Combine(Harness.Dir, "Data/Symbole_3/animColorData/G_ANIM.cAnim"), "disco;2;1;0;0;1;0;0;1;1\n");
+			File.WriteAllText(Path.Combine(Harness.Dir, "Data/Symbole_3/animColorData/G_ANIM.cAnim"), "disco;2;1;0;0;1;0;0;1;1\nslow;0.5;1;0;0;1\n");
+			System.Threading.Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE"); // a comma locale
 			Open(Row("G_ANIM", 0, 0, 0));
 			Animation spin = GameObject.Find("spin_0").animation, lamp = GameObject.Find("lamp_NONE_ANIM_NIGHT_0").animation;
 			Assert.True(spin.isPlaying);
@@ -210,6 +222,8 @@ public class SymbolKindsTests
 			Assert.True(lamp.isPlaying);
 
 			PresenterObject_Geometry geo = spin.GetComponent<PresenterObject_Geometry>();
+			Assert.Equal(0.5f, geo.animColorDic["slow"][0]);
+			System.Threading.Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
 			geo.setAnimColors(geo.animColorDic["disco"]);
 			Assert.Equal(Color.red, geo.P_Material.Base_Material.color);
 			var dnd = new MB_DragNDrop.DnDObject { Function = Enums.Functions.SET_COLOR, ContentType = Enums.ContentTypes.COLOR, Content = Color.blue };

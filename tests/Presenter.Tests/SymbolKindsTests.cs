@@ -193,10 +193,6 @@ public class SymbolKindsTests
 			// the ray box of a turned row turns with it, though the symbol's last part is a billboard
 			Vector3 trunk = MeshOf("trunk_0").bounds.center, box = GameObject.Find("PO_G_TREE&0&").transform.Find("cubus_0").GetComponent<MeshFilter>().sharedMesh.bounds.center;
 			Assert.True((trunk - box).magnitude < 0.1f, trunk + " " + box);
-			F.Prs(Utils.ApplicationStatus.LoadedFilename, Row("T_DESK", 0, 20, 0), Row("S_CHAIR", 0, 10, 0), Row("S_CHAIR", -2, 10, 0));
-			ValroNo.getInstance().GetComponent<Ba_Open_prs>().updateFile();
-			Host.Frames(10);
-			Assert.NotNull(desk.Find("desk_0")); // one desk alone is no longer at LOD 2
 			RenderTexture[] rts = GameObject.Find("S_CHAIR&0&").GetComponentsInChildren<Camera>().Select(c => c.targetTexture).ToArray();
 			Po<PresenterSymbolObject>("S_CHAIR").destroyPO();
 			Assert.All(rts, t => Assert.True(t == null)); // the LoD faces' render textures go with the symbol

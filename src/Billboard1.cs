@@ -1,6 +1,8 @@
 using UnityEngine;
 public class Billboard1 : APresenterSymbolScript {
     Quaternion origRot;
+    Vector4 shaderScale;
+    Vector3 shaderPivotOffset;
     public bool YAxisOnly = true;
     public override void initialize()
     {
@@ -33,7 +35,9 @@ public class Billboard1 : APresenterSymbolScript {
         // The material is copied so the per-object _Scale, _Distance and _PivotOffset values do
         // not reach other renderers.
         var r = new Material(renderer.sharedMaterial);
-        r.SetVector("_Scale", new Vector4(scale.x, scale.y, scale.z, 1));
+        shaderScale = new Vector4(scale.x, scale.y, scale.z, 1);
+        shaderPivotOffset = pivotOffset;
+        r.SetVector("_Scale", shaderScale);
         r.SetVector("_Distance", Vector4.one * 1000);
         r.SetVector("_PivotOffset", pivotOffset);
         renderer.sharedMaterial = r;
@@ -81,10 +85,17 @@ public class Billboard1 : APresenterSymbolScript {
     }
     void OnEnable()
     {
+        // Puts back the values setVertColor computed; zero until it has run.
+        if (shaderScale != Vector4.zero)
+        {
+            renderer.sharedMaterial.SetVector("_Scale", shaderScale);
+            renderer.sharedMaterial.SetVector("_PivotOffset", shaderPivotOffset);
+        }
     }
     void OnDisable()
     {
-        // These put fixed values back into the shared material when disabled.
+        // These put fixed values back into the shared material when disabled; OnEnable puts the
+        // computed ones back.
         renderer.sharedMaterial.SetVector("_Scale", Vector4.one);
         renderer.sharedMaterial.SetVector("_PivotOffset", Vector3.one);
     }

@@ -27,10 +27,9 @@ public class CamFlash : MonoBehaviour {
 		blend=startAlpha;
 	}
 	public void flash(Color color,float length){
-		// In this overload the length argument becomes the start alpha, and the fade time is left
-		// unchanged.
 		flashColor=color;
-		blend=length;
+		sTime= length;
+		blend=1;
 	}
 	private IEnumerator doFlash(float startAlpha,float length){
 		yield return new WaitForEndOfFrame();

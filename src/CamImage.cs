@@ -64,7 +64,7 @@ public class CamImage:MonoBehaviour {
     	}
 		set {
         	scale = value;
-			setOverlayImgScale(value);
+			StartCoroutine( initialize () );
 		}
 	}
  

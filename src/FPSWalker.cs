@@ -75,7 +75,7 @@ public class FPSWalker : MonoBehaviour, INavigation
         {
             if (doAutoRotate)
             {
-                angle += 6 * Time.deltaTime;
+                angle = rotationX + 6 * Time.deltaTime;
                 rotationX = angle;
                 transform.localRotation = Quaternion.AngleAxis(angle, Vector3.up);
             }
@@ -160,10 +160,10 @@ public class FPSWalker : MonoBehaviour, INavigation
 			bgrCube.transform.localRotation = Quaternion.Euler(270,-transform.localEulerAngles.y,0);
 			
         // PageUp climbs and enters hover, where vertical motion is 0. PageDown leaves hover, and
-        // the body then falls by 300 × deltaTime, scaled by deltaTime again in Move.
+        // the body then falls at 10 units a second.
         if (Input.GetKey(KeyCode.PageUp))
         {
-            moveDirection.y = 300 * Time.deltaTime * modSpeed;
+            moveDirection.y = 10 * modSpeed;
             isUp = true;
         }
         else if (isUp)
@@ -171,7 +171,7 @@ public class FPSWalker : MonoBehaviour, INavigation
         if (Input.GetKeyDown(KeyCode.PageDown))
             isUp = false;
         if (!isUp)
-            moveDirection.y -= 300 * Time.deltaTime;
+            moveDirection.y -= 10;
         controller.Move(moveDirection * Time.deltaTime);
         mainCam.transform.localRotation = yQuaternion ;
         Shader.SetGlobalMatrix("_CAM_ROTATION_MATRIX", Matrix4x4.TRS(Vector3.zero, Quaternion.Euler(0, transform.eulerAngles.y, 0), Vector3.one));
@@ -192,6 +192,7 @@ public class FPSWalker : MonoBehaviour, INavigation
 
     public void setFirstViewPoint()
     {
+        vpCounter = 0;
         StartCoroutine(setViewpoint());
     }
     public void setNextViewPoint()
@@ -212,8 +213,8 @@ public class FPSWalker : MonoBehaviour, INavigation
         // falling.
         isUp = !Physics.Raycast(new Ray(transform.position, Vector3.down), 1.5f);
 		Debug.Log("isUp "+isUp+" orig "+ transform.position);
-        // Advances after use, so setFirstViewPoint and setNextViewPoint both show the current
-        // index and then step, wrapping to 0. An empty list throws.
+        // Advances after use, so setNextViewPoint shows the current index (setFirstViewPoint
+        // index 0) and then steps, wrapping to 0. An empty list throws.
         vpCounter = (vpCounter < viewpoints.Length - 1)?vpCounter + 1:0;
 			// A viewpoint jump counts as movement.
 			sqDist = 1;

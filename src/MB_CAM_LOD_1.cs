@@ -55,10 +55,10 @@ public class MB_CAM_LOD_1 : MonoBehaviour
       // against a target of 0.0667 gives 200 * 1.1 = 220.
       dft = mainCam.farClipPlane * (1 + Mathf.Sign(dft) * Mathf.Abs(dft * 5));
       dft = Mathf.Max(dft, minLodDist);
-      // Starts from the current far plane capped at maxLodDist, so the distance stays bounded
-      // while it eases in.
-      mainCam.farClipPlane = Mathf.SmoothDamp(Mathf.Min(maxLodDist, mainCam.far),
-        dft, ref vel, 0.1f);
+      // Starts from the current far plane capped at maxLodDist, and the result is capped too, so
+      // the distance never goes beyond maxLodDist.
+      mainCam.farClipPlane = Mathf.Min(maxLodDist, Mathf.SmoothDamp(Mathf.Min(maxLodDist, mainCam.far),
+        dft, ref vel, 0.1f));
     }
     else
       mainCam.farClipPlane = 200;

@@ -46,7 +46,7 @@ public class Render_GrabTex : MonoBehaviour {
     void OnDisable()
     {
         // Both are recreated on the next update because of the null checks.
-        DestroyImmediate(cam);
+        if (cam) DestroyImmediate(cam.gameObject);
         DestroyImmediate(rtex);
     }
 }

@@ -396,6 +396,7 @@ public class ValroNo : MonoBehaviour
 		tex.Apply();
 		yield return 0;
 		byte[] bytes = tex.EncodeToPNG();
+		Destroy(tex);
 		System.IO.File.WriteAllBytes(p, bytes);
 		RenderTexture.active = null;
 		RenderTexture.ReleaseTemporary(renderTexture);

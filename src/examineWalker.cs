@@ -184,9 +184,9 @@ public class ExamineWalker : MonoBehaviour, INavigation
         moveDirection *= projectSpeed;
         
 		if (Input.GetKey(KeyCode.PageUp))
-		   moveDirection.y = 100 * Mathf.Min(Time.deltaTime,0.25f) * modSpeed;
+		   moveDirection.y = 100 / 30f * modSpeed;
         else if (Input.GetKey(KeyCode.PageDown)) 
-    	   moveDirection.y = - 100 * Mathf.Min(Time.deltaTime,0.25f) * modSpeed;
+    	   moveDirection.y = - 100 / 30f * modSpeed;
     	
         controller.Move(moveDirection * Time.deltaTime);
 					// Pitch goes on the camera parent after the move, so the movement above uses
@@ -245,7 +245,7 @@ public class ExamineWalker : MonoBehaviour, INavigation
     {
         // 6° per second gives a full turn in 60 s. originalRotation follows, so manual control
         // resumes from this heading.
-        angle += 6 * Time.deltaTime;
+        angle = transform.localEulerAngles.y + 6 * Time.deltaTime;
          
         transform.localRotation = Quaternion.AngleAxis(angle, Vector3.up);
         originalRotation = transform.localRotation;
@@ -294,7 +294,7 @@ public class ExamineWalker : MonoBehaviour, INavigation
         Vector3 newPos = (t.TransformDirection((Vector3.Scale(t.position, new Vector3(1, 0, 1)) -
             Vector3.Scale(transform.position, new Vector3(1, 0, 1))).normalized * -3)) + t.position;
         float[] arr = new float[]{newPos.x, newPos.y + 1, newPos.z, transform.localEulerAngles.y,
-        mainCam.transform.parent.localEulerAngles.x,mainCam.transform.localPosition.z};
+        rotationY,mainCam.transform.localPosition.z};
         StartCoroutine(setViewpoint(arr, animated));
     }
     private IEnumerator setViewpoint(float[] vp, bool animated)

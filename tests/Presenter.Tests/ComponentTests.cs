@@ -41,6 +41,18 @@ public class ComponentTests
 			Host.Frames(90);
 			// 3 units before the target on the walker's side, 1 up
 			Assert.True((ex.transform.position - new Vector3(7.04f, 1, 0.51f)).magnitude < 0.4f);
+			// without animation the pitch stays; PageUp climbs as far in a second at 60 frames a second
+			float pitch = pivot.transform.localEulerAngles.x;
+			w.setViewpointTo(target.transform, false);
+			Host.Frames(3);
+			Assert.Equal(pitch, pivot.transform.localEulerAngles.x, 1);
+			Harness.Do("key PageUp down");
+			float y = ex.transform.position.y;
+			Harness.Do("frames 30");
+			float climb = ex.transform.position.y - y;
+			Time.deltaTime = 1f / 60;
+			Harness.Do("frames 60");
+			Assert.Equal(2 * climb, ex.transform.position.y - y, 2);
 		});
 	}
 
@@ -52,6 +64,9 @@ public class ComponentTests
 			Host.Start(Harness.Dir);
 			Host.Frames(3);
 			Assert.Contains("DrawTexture \"\" [480 368 64 32]", Harness.Do("screen"));
+			((CamImage)UnityEngine.Object.FindObjectOfType(typeof(CamImage))).Scale = 2;
+			Assert.Contains("DrawTexture \"\" [448 352 128 64]", Harness.Do("frames 3", "screen"));
+			new GameObject("plain", typeof(Camera)).AddComponent<CamImage>().Scale = 2;
 			Host.Frames(150);
 			GameObject cam = FPSWalker.mainCam.gameObject;
 			CamFlash cf = cam.AddComponent<CamFlash>();
@@ -64,6 +79,9 @@ public class ComponentTests
 			Assert.True(cf.inWork);
 			Host.Frames(15);
 			Assert.False(cf.inWork);
+			cf.flash(Color.red, 2);
+			Host.Frames(10);
+			Assert.InRange(cf.blend, 0.8f, 1f);
 		});
 	}
 
@@ -90,6 +108,9 @@ public class ComponentTests
 			Assert.Same(grab.rtex, cam.transform.Find("GrabCamera").camera.targetTexture);
 			Assert.Same(grab.rtex, typeof(Shader).GetMethod("GetGlobalTexture", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, new object[] { "_GrabTexture" }));
 			Assert.Contains("GUIText Textout: pep PRESENTER", Harness.Do("screen"));
+			grab.enabled = false;
+			grab.enabled = true;
+			Assert.Single(Harness.Do("frames 1", "objects GrabCamera").Trim().Split('\n'));
 		});
 	}
 

@@ -127,6 +127,9 @@ public class PlayerTests : IClassFixture<PublishedScene>
 			Assert.True(fpc.position.y > 3);
 			Harness.Do("press PageDown", "frames 60");
 			Assert.Equal(1f, fpc.position.y, 2);
+			Time.deltaTime = 1f / 60;
+			Harness.Do("key PageUp down", "frames 59", "key PageUp up");
+			Assert.Equal(4f, fpc.position.y, 1);
 			Harness.Do("press Pause", "frames 30");
 			Assert.NotEqual(350f, fpc.eulerAngles.y, 0);
 		});

@@ -133,6 +133,11 @@ public class SymbolKindsTests
 			Assert.True(MeshOf("plate_uvwTOP_0").uv2.All(u => u.x >= 3000 && u.x < 5000));
 			Assert.Contains(MeshOf("side_0").uv2, u => u.x < 3000);
 			Assert.True(GameObject.Find("Z_PARTS&0&").transform.Find("face").renderer.sharedMaterial.HasProperty("_Scale"));
+			Renderer face = GameObject.Find("Z_PARTS&0&").transform.Find("face").renderer;
+			Vector4 pivot = face.sharedMaterial.GetVector("_PivotOffset");
+			face.gameObject.active = false;
+			face.gameObject.active = true;
+			Assert.Equal(pivot, face.sharedMaterial.GetVector("_PivotOffset"));
 			Assert.Equal(PRES_Material.specialMaterials.Z_HIMMEL, geo("sky_0").P_Material.isSpecialMat);
 		});
 	}

@@ -390,8 +390,8 @@ public class ColorTable : MonoBehaviour {
 						materials.Add(name,pr);
 					}
 				}
-				bundle.Dispose();
 			} 
+			bundle.Dispose();
 		}
 	}
 	

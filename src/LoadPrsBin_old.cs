@@ -9,14 +9,10 @@ using Debug = UnityEngine.Debug;
 
 public class LoadPrsBin_old : MonoBehaviour
 {
-	public LoadPrsBin_old()
-	{
-	}
-
 	private void Start()
 	{
-		this.po = new SortedList<string, APresenterSymbolObject>();
-		this.assetBundles = new SortedDictionary<string, AssetBundle>();
+		po = new SortedList<string, APresenterSymbolObject>();
+		assetBundles = new SortedDictionary<string, AssetBundle>();
 	}
 
 	public void clearAll()
@@ -51,14 +47,14 @@ public class LoadPrsBin_old : MonoBehaviour
 		}
 		else if (type.Equals(typeof(Shader)))
 		{
-			string text = binw.ReadString();
-			if (Shader.Find(text) != null)
+			string shaderName = binw.ReadString();
+			if (Shader.Find(shaderName) != null)
 			{
-				return Shader.Find(text);
+				return Shader.Find(shaderName);
 			}
-			else if (Shader.Find("Presenter/" + text) != null)
+			else if (Shader.Find("Presenter/" + shaderName) != null)
 			{
-				return Shader.Find("Presenter/" + text);
+				return Shader.Find("Presenter/" + shaderName);
 			}
 			else
 			{
@@ -71,10 +67,10 @@ public class LoadPrsBin_old : MonoBehaviour
 		}
 		else if (type.Equals(typeof(PRES_Texture2D.ImageType)))
 		{
-			string text2 = binw.ReadString();
+			string imageType = binw.ReadString();
 			try
 			{
-				return Enum.Parse(typeof(PRES_Texture2D.ImageType), text2);
+				return Enum.Parse(typeof(PRES_Texture2D.ImageType), imageType);
 			}
 			catch (ArgumentException)
 			{
@@ -89,64 +85,60 @@ public class LoadPrsBin_old : MonoBehaviour
 
 	public void openBin(string filename)
 	{
-		base.StartCoroutine(this.openBin(filename, false));
+		StartCoroutine(openBin(filename, false));
 	}
 
 	public IEnumerator openBin(string filename, bool web)
 	{
 		Textout.setMode(Textout.Modes.TEXTONLY);
 		Textout.addText("open: " + filename + "\n");
-		bool flag;
+		bool exists;
 		if (!web)
 		{
-			flag = File.Exists(filename);
+			exists = File.Exists(filename);
 		}
 		else
 		{
-			flag = true;
+			exists = true;
 		}
-		if (flag)
+		if (exists)
 		{
 			SortedDictionary<string, float[][]> dic = new SortedDictionary<string, float[][]>(new Ba_Open_prs.PO_compare1());
-			yield return base.StartCoroutine(this.setBinStream(filename));
-			BinaryReader bin = new BinaryReader(this.binStream);
+			yield return StartCoroutine(setBinStream(filename));
+			BinaryReader bin = new BinaryReader(binStream);
 			try
 			{
 				if (bin.ReadString().Contains("pepPRESENTER binFile"))
 				{
-					string[] array = bin.ReadString().Split(new char[]
+					string version = bin.ReadString().Split(':')[1];
+					string headerId = bin.ReadString();
+					int sectionCount = bin.ReadInt32();
+					checkCount(bin, sectionCount, 8L);
+					long[] sectionOffsets = new long[sectionCount];
+					for (int i = 0; i < sectionCount; i++)
 					{
-						':'
-					});
-					string item = array[1];
-					string str = bin.ReadString();
-					int num = bin.ReadInt32();
-					LoadPrsBin_old.checkCount(bin, num, 8L);
-					long[] array2 = new long[num];
-					for (int i = 0; i < num; i++)
-					{
-						array2[i] = bin.ReadInt64();
+						sectionOffsets[i] = bin.ReadInt64();
 					}
-					bin.BaseStream.Seek(array2[1], SeekOrigin.Begin);
+					bin.BaseStream.Seek(sectionOffsets[1], SeekOrigin.Begin);
 					bin.ReadString();
-					int num2 = bin.ReadInt32();
-					for (int j = 0; j < num2; j++)
+					int keyCount = bin.ReadInt32();
+					for (int j = 0; j < keyCount; j++)
 					{
 						string key = bin.ReadString();
-						int num3 = bin.ReadInt32();
-						int num4 = bin.ReadInt32();
-						LoadPrsBin_old.checkCount(bin, num4, 4L);
-						LoadPrsBin_old.checkCount(bin, num3, Math.Max(4L * num4, 1L));
-						float[][] array3 = new float[num3][];
-						for (int k = 0; k < num3; k++)
+						int rowCount = bin.ReadInt32();
+						int valueCount = bin.ReadInt32();
+						checkCount(bin, valueCount, 4L);
+						checkCount(bin, rowCount, Math.Max(4L * valueCount, 1L));
+						float[][] rows = new float[rowCount][];
+						for (int k = 0; k < rowCount; k++)
 						{
-							array3[k] = new float[num4];
-							for (int l = 0; l < num4; l++)
+							rows[k] = new float[valueCount];
+							for (int l = 0; l < valueCount; l++)
 							{
-								array3[k][l] = bin.ReadSingle();
+								rows[k][l] = bin.ReadSingle();
 							}
 						}
-						dic.Add(key, array3);
+						dic.Add(key, rows);
 					}
 				}
 				else
@@ -158,12 +150,11 @@ public class LoadPrsBin_old : MonoBehaviour
 			{
 				if (bin != null)
 				{
-					((IDisposable)bin).Dispose();
+					bin.Dispose();
 				}
 			}
-			yield return base.StartCoroutine(this.loadSymbols(dic, filename.Replace(".bin", ""), false));
+			yield return StartCoroutine(loadSymbols(dic, filename.Replace(".bin", ""), false));
 		}
-		yield break;
 	}
 
 	private IEnumerator loadSymbols(SortedDictionary<string, float[][]> dic, string filename, bool isUpdate)
@@ -172,45 +163,45 @@ public class LoadPrsBin_old : MonoBehaviour
 		Textout.addText("\nload symbols and textures...\n");
 		if (isUpdate)
 		{
-			foreach (APresenterSymbolObject aLodspSym in this.po.Values)
+			foreach (APresenterSymbolObject pso in po.Values)
 			{
-				aLodspSym.updateMeshes(null);
+				pso.updateMeshes(null);
 			}
 		}
 		int newObjects = 0;
-		int num = 0;
-		string text = ".......................................................";
-		string text2 = "";
+		int counterVertices = 0;
+		string dots = ".......................................................";
+		string symbPath = "";
 		foreach (KeyValuePair<string, float[][]> keyValuePair in dic)
 		{
 			Debug.Log(keyValuePair.Key + ": " + keyValuePair.Value.Length + " objects\n");
 			float[][] values = keyValuePair.Value;
-			if (!this.po.ContainsKey(keyValuePair.Key))
+			if (!po.ContainsKey(keyValuePair.Key))
 			{
-				this.getSymbolPath(keyValuePair.Key, out text2);
-				APresenterSymbolObject aLodspSym = null;
-				if (Path.GetFileNameWithoutExtension(text2).ToLower() == "viewpoint")
+				getSymbolPath(keyValuePair.Key, out symbPath);
+				APresenterSymbolObject pso = null;
+				if (Path.GetFileNameWithoutExtension(symbPath).ToLower() == "viewpoint")
 				{
-					aLodspSym = new GameObject().AddComponent<PresenterVPObject>().Init(null, values);
-					this.po.Add(keyValuePair.Key, aLodspSym);
+					pso = new GameObject().AddComponent<PresenterVPObject>().Init(null, values);
+					po.Add(keyValuePair.Key, pso);
 					continue;
 				}
-				else if (this.assetBundles.ContainsKey(text2))
+				else if (assetBundles.ContainsKey(symbPath))
 				{
-					GameObject original = (GameObject)UnityEngine.Object.Instantiate(this.assetBundles[text2].mainAsset as GameObject);
+					GameObject original = (GameObject)Instantiate(assetBundles[symbPath].mainAsset as GameObject);
 					original.name = keyValuePair.Key;
-					aLodspSym = new GameObject(original.name).AddComponent<PresenterSymbolObject>();
-					yield return base.StartCoroutine(((PresenterSymbolObject)aLodspSym).Init(original, values));
-					this.po.Add(keyValuePair.Key, aLodspSym);
+					pso = new GameObject(original.name).AddComponent<PresenterSymbolObject>();
+					yield return StartCoroutine(((PresenterSymbolObject)pso).Init(original, values));
+					po.Add(keyValuePair.Key, pso);
 					newObjects++;
 				}
 				else
 				{
-					UnityEngine.WWW www = new UnityEngine.WWW(ApplicationStatus.getURL(text2));
+					WWW www = new WWW(ApplicationStatus.getURL(symbPath));
 					yield return www;
 					if (www.error != null)
 					{
-						Debug.Log("wwwERROR: " + www.error + " +++ " + text2);
+						Debug.Log("wwwERROR: " + www.error + " +++ " + symbPath);
 						www.Dispose();
 						continue;
 					}
@@ -219,19 +210,19 @@ public class LoadPrsBin_old : MonoBehaviour
 						AssetBundle assetBundle = www.assetBundle;
 						if (assetBundle != null)
 						{
-							this.assetBundles.Add(text2, assetBundle);
-							GameObject original = (GameObject)UnityEngine.Object.Instantiate(assetBundle.mainAsset as GameObject);
+							assetBundles.Add(symbPath, assetBundle);
+							GameObject original = (GameObject)Instantiate(assetBundle.mainAsset as GameObject);
 							www.Dispose();
 							original.name = keyValuePair.Key;
 
-							aLodspSym = new GameObject(original.name).AddComponent<PresenterSymbolObject>();
-							yield return base.StartCoroutine(((PresenterSymbolObject)aLodspSym).Init(original, values));
-							this.po.Add(keyValuePair.Key, aLodspSym);
+							pso = new GameObject(original.name).AddComponent<PresenterSymbolObject>();
+							yield return StartCoroutine(((PresenterSymbolObject)pso).Init(original, values));
+							po.Add(keyValuePair.Key, pso);
 							newObjects++;
 						}
 						else
 						{
-							Debug.Log("assetBundle is null: " + text2);
+							Debug.Log("assetBundle is null: " + symbPath);
 							www.Dispose();
 							continue;
 						}
@@ -240,20 +231,19 @@ public class LoadPrsBin_old : MonoBehaviour
 			}
 			else if (isUpdate)
 			{
-				this.po[keyValuePair.Key].updateMeshes(values);
+				po[keyValuePair.Key].updateMeshes(values);
 			}
-			num += keyValuePair.Value.Length;
-			int length = Mathf.FloorToInt((float)newObjects / (float)dic.Count * (float)text.Length);
-			Textout.setText("\nload symbols and textures...\n" + text.Substring(0, length) + "\n");
+			counterVertices += keyValuePair.Value.Length;
+			int length = Mathf.FloorToInt((float)newObjects / dic.Count * dots.Length);
+			Textout.setText("\nload symbols and textures...\n" + dots.Substring(0, length) + "\n");
 		}
 		dic.Clear();
-		this.po.TrimExcess();
-		yield return base.StartCoroutine(this.updateSymboleProps(filename + ".bin", false));
-		this.loadERROR--;
+		po.TrimExcess();
+		yield return StartCoroutine(updateSymboleProps(filename + ".bin", false));
+		loadERROR--;
 		Debug.Log("end load symbols");
 		Textout.setMode(Textout.Modes.ALLCAMS);
 		yield return 0;
-		yield break;
 	}
 
 	private IEnumerator updateSymboleProps(string filename, bool web)
@@ -261,9 +251,9 @@ public class LoadPrsBin_old : MonoBehaviour
 		Debug.Log("updateSymbols " + Time.timeSinceLevelLoad + " " + filename);
 		Dictionary<string, PRES_Texture2D> textures = new Dictionary<string, PRES_Texture2D>();
 		yield return null;
-		yield return base.StartCoroutine(this.setBinStream(filename));
+		yield return StartCoroutine(setBinStream(filename));
 		yield return null;
-		BinaryReader bin = new BinaryReader(this.binStream);
+		BinaryReader bin = new BinaryReader(binStream);
 		try
 		{
 			bin.BaseStream.Seek(0L, SeekOrigin.Begin);
@@ -271,12 +261,8 @@ public class LoadPrsBin_old : MonoBehaviour
 			{
 				yield return false;
 			}
-			string[] array = bin.ReadString().Split(new char[]
-			{
-				':'
-			});
-			string ver = array[1];
-			float.Parse(ver, this.nfi);
+			string ver = bin.ReadString().Split(':')[1];
+			float.Parse(ver, nfi);
 			if (ver == "1.00")
 			{
 				Textout.addText("old Version\n");
@@ -286,50 +272,50 @@ public class LoadPrsBin_old : MonoBehaviour
 			else
 			{
 				bin.ReadString();
-				int num = bin.ReadInt32();
-				LoadPrsBin_old.checkCount(bin, num, 8L);
-				long[] array2 = new long[num];
-				for (int i = 0; i < num; i++)
+				int sectionCount = bin.ReadInt32();
+				checkCount(bin, sectionCount, 8L);
+				long[] sectionOffsets = new long[sectionCount];
+				for (int i = 0; i < sectionCount; i++)
 				{
-					array2[i] = bin.ReadInt64();
+					sectionOffsets[i] = bin.ReadInt64();
 				}
-				bin.BaseStream.Seek(array2[3], SeekOrigin.Begin);
+				bin.BaseStream.Seek(sectionOffsets[3], SeekOrigin.Begin);
 				bin.ReadString();
-				int num2 = bin.ReadInt32();
-				for (int i = 0; i < num2; i++)
+				int textureCount = bin.ReadInt32();
+				for (int i = 0; i < textureCount; i++)
 				{
-					int num3 = bin.ReadInt32();
-					LoadPrsBin_old.checkCount(bin, num3, 1L);
-					byte[] array3 = bin.ReadBytes(num3);
-					PRES_Texture2D value = new PRES_Texture2D();
+					int dataLength = bin.ReadInt32();
+					checkCount(bin, dataLength, 1L);
+					byte[] imageData = bin.ReadBytes(dataLength);
+					PRES_Texture2D texture = new PRES_Texture2D();
 					string name = bin.ReadString();
-					if (array3.Length > 0)
+					if (imageData.Length > 0)
 					{
-						textures.Add(name, value);
+						textures.Add(name, texture);
 					}
 				}
-				bin.BaseStream.Seek(array2[2], SeekOrigin.Begin);
+				bin.BaseStream.Seek(sectionOffsets[2], SeekOrigin.Begin);
 				string symbolID = bin.ReadString();
-				int num4 = bin.ReadInt32();
-				for (int i = 0; i < num4; i++)
+				int symbolCount = bin.ReadInt32();
+				for (int i = 0; i < symbolCount; i++)
 				{
 					symbolID = bin.ReadString();
 					if (symbolID == "NULL")
 					{
 						continue;
 					}
-					APresenterSymbolObject aLodspSym;
-					this.po.TryGetValue(symbolID, out aLodspSym);
-					int num5 = bin.ReadInt32();
-					for (int j = 0; j < num5; j++)
+					APresenterSymbolObject pso;
+					po.TryGetValue(symbolID, out pso);
+					int materialCount = bin.ReadInt32();
+					for (int j = 0; j < materialCount; j++)
 					{
-						string text = bin.ReadString();
+						string rendererName = bin.ReadString();
 						PRES_Material pres_Material = null;
-						if (aLodspSym != null)
+						if (pso != null)
 						{
-							pres_Material = aLodspSym.getSymbol().getPresMaterial(text);
+							pres_Material = pso.getSymbol().getPresMaterial(rendererName);
 						}
-						if (text.StartsWith("x_lod"))
+						if (rendererName.StartsWith("x_lod"))
 						{
 							pres_Material = null;
 						}
@@ -338,71 +324,71 @@ public class LoadPrsBin_old : MonoBehaviour
 							pres_Material = new PRES_Material(Shader.Find("Diffuse"));
 						}
 						string mainTexureSource = bin.ReadString();
-						Shader shader = (Shader)LoadPrsBin_old.readUnityObject(bin, typeof(Shader));
+						Shader shader = (Shader)readUnityObject(bin, typeof(Shader));
 						if (pres_Material.shader.name == "Particles/Multiply" || pres_Material.shader.name == "Presenter/Shadow")
 						{
 							pres_Material.shader = Shader.Find("Presenter_3/Shadow");
 						}
-						int num6 = bin.ReadInt32();
-						if (num6 > 0)
+						int colorMask = bin.ReadInt32();
+						if (colorMask > 0)
 						{
-							int num7 = 0;
+							int colorCount = 0;
 							int k = 0;
-							while (num6 >> k > 0)
+							while (colorMask >> k > 0)
 							{
-								if ((num6 >> k & 1) == 1)
+								if ((colorMask >> k & 1) == 1)
 								{
-									num7++;
+									colorCount++;
 								}
 								k++;
 							}
-							for (int l = 0; l < num7; l++)
+							for (int l = 0; l < colorCount; l++)
 							{
-								string text2 = bin.ReadString();
-								pres_Material.SetColor(text2, (Color)LoadPrsBin_old.readUnityObject(bin, typeof(Color)));
+								string colorName = bin.ReadString();
+								pres_Material.SetColor(colorName, (Color)readUnityObject(bin, typeof(Color)));
 							}
 						}
-						int num8 = bin.ReadInt32();
-						if (num8 > 0)
+						int textureMask = bin.ReadInt32();
+						if (textureMask > 0)
 						{
-							int num9 = 0;
+							int slotCount = 0;
 							int k = 0;
-							while (num8 >> k > 0)
+							while (textureMask >> k > 0)
 							{
-								if ((num8 >> k & 1) == 1)
+								if ((textureMask >> k & 1) == 1)
 								{
-									num9++;
+									slotCount++;
 								}
 								k++;
 							}
-							for (int l = 0; l < num9; l++)
+							for (int l = 0; l < slotCount; l++)
 							{
-								string text3 = bin.ReadString();
-								string text4 = "_MainTex";
-								if (text3 != "NULL")
+								string textureId = bin.ReadString();
+								string propertyName = "_MainTex";
+								if (textureId != "NULL")
 								{
-									text4 = bin.ReadString();
-									Vector2 vector = (Vector2)LoadPrsBin_old.readUnityObject(bin, typeof(Vector2));
-									Vector2 vector2 = (Vector2)LoadPrsBin_old.readUnityObject(bin, typeof(Vector2));
+									propertyName = bin.ReadString();
+									Vector2 scale = (Vector2)readUnityObject(bin, typeof(Vector2));
+									Vector2 offset = (Vector2)readUnityObject(bin, typeof(Vector2));
 									if (ver == "2.00")
 									{
-										vector2 = Vector2.Scale(vector2 - new Vector2(0.5f, 0.5f), new Vector2(1f / vector.x, 1f / vector.y)) + new Vector2(0.5f, 0.5f);
+										offset = Vector2.Scale(offset - new Vector2(0.5f, 0.5f), new Vector2(1f / scale.x, 1f / scale.y)) + new Vector2(0.5f, 0.5f);
 									}
-									pres_Material.SetTextureScaleFromProp(text4, vector);
-									pres_Material.SetTextureOffsetFromProp(text4, vector2);
+									pres_Material.SetTextureScaleFromProp(propertyName, scale);
+									pres_Material.SetTextureOffsetFromProp(propertyName, offset);
 								}
 							}
 						}
 					}
-					if (aLodspSym != null && aLodspSym.GetType() == typeof(PresenterSymbolObject) && ((PresenterSymbolObject)((object)aLodspSym)).getSymbol() != null)
+					if (pso != null && pso.GetType() == typeof(PresenterSymbolObject) && pso.getSymbol() != null)
 					{
-						((PresenterSymbolObject)((object)aLodspSym)).getSymbol().updRenderTex();
+						pso.getSymbol().updRenderTex();
 					}
 				}
-				this.binStream.Close();
-				this.binStream.Dispose();
-				this.binStream = null;
-				this.loadERROR--;
+				binStream.Close();
+				binStream.Dispose();
+				binStream = null;
+				loadERROR--;
 				Debug.Log("end updateSymbols " + filename);
 				yield return true;
 			}
@@ -411,10 +397,9 @@ public class LoadPrsBin_old : MonoBehaviour
 		{
 			if (bin != null)
 			{
-				((IDisposable)bin).Dispose();
+				bin.Dispose();
 			}
 		}
-		yield break;
 	}
 
 
@@ -422,10 +407,9 @@ public class LoadPrsBin_old : MonoBehaviour
 	{
 		if (File.Exists(filename))
 		{
-			this.binStream = new MemoryStream(File.ReadAllBytes(filename));
+			binStream = new MemoryStream(File.ReadAllBytes(filename));
 			yield return true;
 		}
-		yield break;
 	}
 
 	private static void checkCount(BinaryReader bin, int count, long elementSize)
@@ -438,10 +422,7 @@ public class LoadPrsBin_old : MonoBehaviour
 
 	private void getSymbolPath(string key, out string _symbPath)
 	{
-		string path = key.Split(new char[]
-		{
-			'&'
-		})[0] + ".unity3d";
+		string path = key.Split('&')[0] + ".unity3d";
 		_symbPath = ApplicationStatus.DataPath + "\\symbole\\" + path.Substring(0, Math.Max(path.IndexOf("_"), 1)) + "\\";
 		_symbPath = _symbPath + path;
 	}

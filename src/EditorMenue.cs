@@ -75,7 +75,7 @@ public class EditorMenue : MonoBehaviour, IMenue
 		if(invisible)return ;
 
         GUILayout.BeginHorizontal();
-        if (GUILayout.Button(Ba_TextFromCSV.getMsgText("file"), new GUILayoutOption[0]))
+        if (GUILayout.Button(Ba_TextFromCSV.getMsgText("file")))
         {
             if (Textout.currentMode == Textout.Modes.ALLCAMS)
             {
@@ -93,16 +93,16 @@ public class EditorMenue : MonoBehaviour, IMenue
         {
             if (GUI.Button(new Rect(Screen.width - 100, 0, 100, 20), Ba_TextFromCSV.getMsgText("viewpoints")))
             {
-                args1.ret = new object[] { global::Enums.Functions.VIEWPOINTS, "viewpoints", "", false };
+                args1.ret = new object[] { Functions.VIEWPOINTS, "viewpoints", "", false };
             }
             if (GUI.Button(new Rect(Screen.width - 205, 0, 100, 20), Ba_TextFromCSV.getMsgText("Night/Day")))
             {
-                args1.ret = new object[] { global::Enums.Functions.NIGHT_DAY, "night/day", "", false };
+                args1.ret = new object[] { Functions.NIGHT_DAY, "night/day", "", false };
             }
-            if (GUILayout.Button(Ba_TextFromCSV.getMsgText("editmode"), new GUILayoutOption[0]))
+            if (GUILayout.Button(Ba_TextFromCSV.getMsgText("editmode")))
             {
                 editMode = !editMode;
-                args1.ret = new object[] { global::Enums.Functions.EDIT_MODE, "editmode", "", editMode };
+                args1.ret = new object[] { Functions.EDIT_MODE, "editmode", "", editMode };
                 subMenueIndex = -1;
                 // The first editmode click also selects Texture (buttonClick 1) and primes the
                 // file menu in silent mode. After that, buttonClick never goes back below 0.
@@ -114,7 +114,7 @@ public class EditorMenue : MonoBehaviour, IMenue
             }
             if (this.editMode)
             {
-                if (GUILayout.Button(Ba_TextFromCSV.getMsgText("Texture"), buttonstyle[buttonClick == 1 ? 0 : 1], new GUILayoutOption[0]))
+                if (GUILayout.Button(Ba_TextFromCSV.getMsgText("Texture"), buttonstyle[buttonClick == 1 ? 0 : 1]))
                 {
                     // The first click on an unselected button only selects it silently. A second
                     // click on the already selected button opens the real dialog.
@@ -126,7 +126,7 @@ public class EditorMenue : MonoBehaviour, IMenue
                         buttonClick = 1;
                     }
                 }
-                if (GUILayout.Button(Ba_TextFromCSV.getMsgText("Logo"), buttonstyle[buttonClick == 2 ? 0 : 1], new GUILayoutOption[0]))
+                if (GUILayout.Button(Ba_TextFromCSV.getMsgText("Logo"), buttonstyle[buttonClick == 2 ? 0 : 1]))
                 {
                     if (buttonClick == 2)
                         this.fm.run(true, 8, "Logo");
@@ -137,9 +137,9 @@ public class EditorMenue : MonoBehaviour, IMenue
                     }
                 }
                 if (status != "")
-                    GUILayout.Box(status, new GUILayoutOption[0]);
+                    GUILayout.Box(status);
                 else
-                    GUILayout.Box("Szene: " + Ba_TextFromCSV.getMsgText("_loadedFile"), new GUILayoutOption[0]);
+                    GUILayout.Box("Szene: " + Ba_TextFromCSV.getMsgText("_loadedFile"));
 
                 actionMenue();
             }
@@ -157,28 +157,28 @@ public class EditorMenue : MonoBehaviour, IMenue
 				{
 					
 					GUILayout.BeginVertical();
-						if (GUILayout.Button(Ba_TextFromCSV.getMsgText("open"), new GUILayoutOption[0]))
+						if (GUILayout.Button(Ba_TextFromCSV.getMsgText("open")))
 						{
 							this.fm.run(true, 0, "open");
 						}
-                        if (GUILayout.Button(Ba_TextFromCSV.getMsgText("save"), new GUILayoutOption[0]))
+                        if (GUILayout.Button(Ba_TextFromCSV.getMsgText("save")))
                         {
                             Ba_Save_scene.save();
                             subMenueIndex = -1;
                         }
-						if (GUILayout.Button(Ba_TextFromCSV.getMsgText("saveAs"), new GUILayoutOption[0]))
+						if (GUILayout.Button(Ba_TextFromCSV.getMsgText("saveAs")))
 						{
 							this.fm.run(true, 1, "save");
 						}
-						if (GUILayout.Button(Ba_TextFromCSV.getMsgText("importStyle"), new GUILayoutOption[0]))
+						if (GUILayout.Button(Ba_TextFromCSV.getMsgText("importStyle")))
 						{
 							this.fm.run(true, 4, "importStyle");
 						}
-						if (GUILayout.Button(Ba_TextFromCSV.getMsgText("exportStyle"), new GUILayoutOption[0]))
+						if (GUILayout.Button(Ba_TextFromCSV.getMsgText("exportStyle")))
 						{
 							this.fm.run(true, 5, "exportStyle");
 						}
-						if (GUILayout.Button(Ba_TextFromCSV.getMsgText("publish"), new GUILayoutOption[0]))
+						if (GUILayout.Button(Ba_TextFromCSV.getMsgText("publish")))
 						{
 							this.subMenueIndex = 1;
 						}
@@ -191,19 +191,19 @@ public class EditorMenue : MonoBehaviour, IMenue
 				{
 					
 					GUILayout.BeginVertical();
-						if (GUILayout.Button(Ba_TextFromCSV.getMsgText("player"), new GUILayoutOption[0]))
+						if (GUILayout.Button(Ba_TextFromCSV.getMsgText("player")))
 						{
 							this.fm.run(true, 2, "player");
 						}
-						if (GUILayout.Button(Ba_TextFromCSV.getMsgText("screenshot"), new GUILayoutOption[0]))
+						if (GUILayout.Button(Ba_TextFromCSV.getMsgText("screenshot")))
 						{
 							this.fm.run(true, 3, "screenshot");
 						}
-						if (GUILayout.Button(Ba_TextFromCSV.getMsgText("pano"), new GUILayoutOption[0]))
+						if (GUILayout.Button(Ba_TextFromCSV.getMsgText("pano")))
 						{
 							this.fm.run(true, 6, "pano");
 						}
-						if (GUILayout.Button(Ba_TextFromCSV.getMsgText("back"), new GUILayoutOption[0]))
+						if (GUILayout.Button(Ba_TextFromCSV.getMsgText("back")))
 						{
 							this.subMenueIndex = 0;
 						}
@@ -213,7 +213,7 @@ public class EditorMenue : MonoBehaviour, IMenue
 			case 2:
 				{
 					GUILayout.BeginVertical();
-					if (GUILayout.Button(Ba_TextFromCSV.getMsgText("open"), new GUILayoutOption[0]))
+					if (GUILayout.Button(Ba_TextFromCSV.getMsgText("open")))
 					{
 						this.fm.run(true, 0, "open");
 					}
@@ -229,11 +229,11 @@ public class EditorMenue : MonoBehaviour, IMenue
 				}
 		}
         GUILayout.Space(10);
-		if (GUILayout.Button(Ba_TextFromCSV.getMsgText("option"), new GUILayoutOption[0]))
+		if (GUILayout.Button(Ba_TextFromCSV.getMsgText("option")))
 		{
 			this.om.run(true, 0, "options");
 		}
-		if (GUILayout.Button(Ba_TextFromCSV.getMsgText("exit"), new GUILayoutOption[0]))
+		if (GUILayout.Button(Ba_TextFromCSV.getMsgText("exit")))
 		{
 			Application.Quit();
 		}
@@ -563,7 +563,7 @@ public class EditorMenue : MonoBehaviour, IMenue
                         change = true;
                     }
                     GUI.Label(db.getRect(), Ba_TextFromCSV.getMsgText("layer") + " "+layer);
-                    val1 = GUI.HorizontalSlider(db.getRect(), (float)layer, -2, 3);
+                    val1 = GUI.HorizontalSlider(db.getRect(), layer, -2, 3);
                     if (layer != val1)
                     {
                         // The layer slider returns floats between -2 and 3. Casting to int
@@ -745,27 +745,27 @@ public class EditorMenue : MonoBehaviour, IMenue
             PRES_Material mat = ColorTable.materials["_ground_env"];
             // The mirror counts as on whenever the ground material does not use the plain Diffuse
             // shader. Switching it on restores the material's original shader.
-            bool isShader = mat.shader != Shader.Find("Diffuse");
-            bool isShader1 = GUI.Toggle(db.getRect(11), isShader, Ba_TextFromCSV.getMsgText("mirror"));
-            if (isShader != isShader1)
+            bool isOn = mat.shader != Shader.Find("Diffuse");
+            bool newIsOn = GUI.Toggle(db.getRect(11), isOn, Ba_TextFromCSV.getMsgText("mirror"));
+            if (isOn != newIsOn)
             {
-                isShader = isShader1;
+                isOn = newIsOn;
                 mat = ColorTable.materials["_ground_env"];
-                if (!isShader)mat.shader = Shader.Find("Diffuse");
+                if (!isOn)mat.shader = Shader.Find("Diffuse");
                 else mat.setOrigShader();
                 change = true;
             }
             {
-                isShader = sunLight.enabled;
-                isShader1 = GUI.Toggle(db.getRect(11), isShader, Ba_TextFromCSV.getMsgText("sun"));
-                if (isShader != isShader1)
+                isOn = sunLight.enabled;
+                newIsOn = GUI.Toggle(db.getRect(11), isOn, Ba_TextFromCSV.getMsgText("sun"));
+                if (isOn != newIsOn)
                 {
-                    isShader = isShader1;
-                    sunLight.enabled = isShader;
+                    isOn = newIsOn;
+                    sunLight.enabled = isOn;
                     change = true;
                 }
                
-                if (isShader)
+                if (isOn)
                 {
                     val1 = sunLight.intensity;
                     GUI.Label(db.getRect(11), Ba_TextFromCSV.getMsgText("intensity"));
@@ -778,10 +778,10 @@ public class EditorMenue : MonoBehaviour, IMenue
                         db.blockNavi(Input.GetMouseButton(0));
                     }
                     bool b1 = sunLight.shadows != LightShadows.None;
-                    isShader1 = GUI.Toggle(db.getRect(11), b1, Ba_TextFromCSV.getMsgText("shadow"));
-                    if (b1 != isShader1)
+                    newIsOn = GUI.Toggle(db.getRect(11), b1, Ba_TextFromCSV.getMsgText("shadow"));
+                    if (b1 != newIsOn)
                     {
-                        b1 = isShader1;
+                        b1 = newIsOn;
                         sunLight.shadows = b1 ? LightShadows.Soft : LightShadows.None;
                         change = true;
                     }

@@ -9,13 +9,13 @@ public class Ba_Settings
 
 
 	string filename;
-	protected int bz = 0;//that's how we version
+	protected int version = 0;//that's how we version
 	public Ba_Settings(){
 		
 	}
 	public Ba_Settings(string filename,int Version) {
 		this.filename = filename;
-		bz = Version;
+		version = Version;
         Load();
 	}
 
@@ -33,14 +33,14 @@ public class Ba_Settings
 	}
 
 	protected object[] getObjectsToSerialize() {
-	    object[] obs = new object[] { bz, getSettings() };
+	    object[] obs = new object[] { version, getSettings() };
 		return obs;
 	}
 
 
 	protected void setObjects(object[] o) {
 		int vers = (int)o[0];
-		if (vers != bz) {
+		if (vers != version) {
 		    return;
 		}
         setSettings(o[1]);

@@ -383,9 +383,9 @@ public class ColorTable : MonoBehaviour {
 					// The bundle is recorded even if the material is absent, so a second attempt
 					// is skipped.
 					matAssets.Add(name,matBundle);
-					Material func = (Material)matBundle.Load(name,typeof(Material));
-					if(func != null) {
-						PRES_Material pr = new PRES_Material(func);
+					Material material = (Material)matBundle.Load(name,typeof(Material));
+					if(material != null) {
+						PRES_Material pr = new PRES_Material(material);
 						pr.name = name;
 						materials.Add(name,pr);
 					}

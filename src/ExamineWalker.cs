@@ -307,36 +307,36 @@ public class ExamineWalker : MonoBehaviour, INavigation
             mainCam.GetComponent<CamScreenFlash>().flash(1 + flashDelay,flashTime);
         yield return new WaitForEndOfFrame();
 		Vector3 newPos = new Vector3(vp[0], vp[1], vp[2]);
-        Quaternion newRotnew = Quaternion.AngleAxis(vp[3], Vector3.up);
+        Quaternion newRotX = Quaternion.AngleAxis(vp[3], Vector3.up);
         Quaternion newRotY = Quaternion.Euler(vp[4], 0, 0);
         Vector3 newCamPos = new Vector3(0,0,vp[5]);
 			
         // The heading is replaced at once even when animated, since Update rebuilds localRotation
         // from originalRotation with rotationX at 0. Only position and camera distance are lerped,
         // and pitch is kept.
-        originalRotation = newRotnew;
+        originalRotation = newRotX;
         rotationX = 0;
             mainCam.transform.localEulerAngles = Vector3.zero;
 			
         if (!animated)
         {
             transform.position = newPos;
-            transform.localRotation = newRotnew;
+            transform.localRotation = newRotX;
             mainCam.transform.localPosition = newCamPos;
             rotationY = vp[4];
         }
         else
         {
-            float lTime2 = 0;
-            // lTime2 rises by deltaTime/10 per frame and is applied against the current position,
+            float lerpTime = 0;
+            // lerpTime rises by deltaTime/10 per frame and is applied against the current position,
             // so the approach speeds up. The loop ends within about 0.32 units of the target, or
-            // exactly on it once lTime2 reaches 1 after 10 s.
+            // exactly on it once lerpTime reaches 1 after 10 s.
             while ((transform.position - newPos).sqrMagnitude > 0.1f)
             {
                 yield return 0;
-            lTime2 += Time.deltaTime / 10;
-            transform.position = Vector3.Lerp(transform.position, newPos, lTime2);
-            mainCam.transform.localPosition = Vector3.Lerp(mainCam.transform.localPosition, newCamPos, lTime2);
+            lerpTime += Time.deltaTime / 10;
+            transform.position = Vector3.Lerp(transform.position, newPos, lerpTime);
+            mainCam.transform.localPosition = Vector3.Lerp(mainCam.transform.localPosition, newCamPos, lerpTime);
         }
 		}
         inAnim = false;

@@ -152,8 +152,8 @@ public class MB_DragNDrop : MonoBehaviour {
 		return this.dndObject;
 	}
 
-	public void INIT (Enums.Functions fkt0) {
-		this.Fkt=fkt0;
+	public void INIT (Enums.Functions fkt) {
+		this.Fkt=fkt;
 	}
 
 	/// <summary>

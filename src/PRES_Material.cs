@@ -45,13 +45,13 @@ public class PRES_Material  : WRAPPER_Material {
 	public bool isInLoop = false;
 	
 	
-	private static EventHandler<MsgArgs1> cl = null;
+	private static EventHandler<MsgArgs1> mouseValuesActiveHandlers = null;
 	public static event EventHandler<MsgArgs1> MouseValuesActive {
 		add {
-			cl += value;
+			mouseValuesActiveHandlers += value;
 		}
 		remove {
-			cl -= value;
+			mouseValuesActiveHandlers -= value;
 		}
 	}
 	public float[] animColors = null;
@@ -182,11 +182,11 @@ public class PRES_Material  : WRAPPER_Material {
 
 	
 	
-	bool cn = false;
+	bool changed = false;
 	public bool isChanged 
 	{
-		get { return cn; }
-		set { cn = value; }
+		get { return changed; }
+		set { changed = value; }
 	}
 	public bool hasChanged()
 	{
@@ -353,13 +353,13 @@ public class PRES_Material  : WRAPPER_Material {
 		// ----- Cancel Operation - undo = mouseDown
 		if ((Input.GetMouseButtonDown(0) || isSpecialMat == specialMaterials.SKY))
 		{
-			if (cl != null) cl(this,new MsgArgs1(new object[]{false}));
+			if (mouseValuesActiveHandlers != null) mouseValuesActiveHandlers(this,new MsgArgs1(new object[]{false}));
 			ValroNo.mainloop -= setTexProperty;
 			isInLoop = false;
 			undoHandler.UndoObject = this.duplicate();
 		}
 		//control = set values from Material
-		if (cl != null) cl(this,new MsgArgs1(new object[]{true}));
+		if (mouseValuesActiveHandlers != null) mouseValuesActiveHandlers(this,new MsgArgs1(new object[]{true}));
 		
 		
 		//Mouse-Scale Controll

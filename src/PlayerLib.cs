@@ -204,16 +204,16 @@ public class PlayerLib : MonoBehaviour
 	
 	void killRunningPlayer()
 	{
-		Process [] process1;
-		process1 = Process.GetProcesses();
+		Process [] processes;
+		processes = Process.GetProcesses();
 		
 		try
 		{
-			Process p = Array.Find(process1,item => {try {return  item.ProcessName.Contains( filenameWithoutExt);} catch (Exception e){return false;}});
+			Process p = Array.Find(processes,item => {try {return  item.ProcessName.Contains( filenameWithoutExt);} catch (Exception e){return false;}});
 			if (p!=null)
 			{
 				p.Kill();
-				Array.Find(process1,item => {try {return  item.ProcessName.ToLower().Contains("presenterplayer");} catch (Exception e){Debug.Log("kill error1 "+e.Message);return false;}}).Kill();
+				Array.Find(processes,item => {try {return  item.ProcessName.ToLower().Contains("presenterplayer");} catch (Exception e){Debug.Log("kill error1 "+e.Message);return false;}}).Kill();
 			}
 		}	
 		catch (Exception e)

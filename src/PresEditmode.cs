@@ -122,11 +122,11 @@ public class PresEditmode : MonoBehaviour
         overOnlydragObject.Content = Color.red;
         UnityEngine.Debug.Log("----------------Startend PresEditmode");
     }
-    private GameObject createFktPlane(string string0, Functions fkt)
+    private GameObject createFktPlane(string objectName, Functions fkt)
     {
-        GameObject bFO = GameObject.Find(string0);
-        bFO.AddComponent<MB_DragNDrop>().INIT(fkt);
-        return bFO;
+        GameObject plane = GameObject.Find(objectName);
+        plane.AddComponent<MB_DragNDrop>().INIT(fkt);
+        return plane;
     }
 
     public void OnEnable()

@@ -8,14 +8,14 @@ public class SymbolGeometrieProperties : APresenterSymbolScript {
 public bool hasCollision=false,hasConstZ=false,isShadow=false,isSingle=false,forceMirror=false,test=false;
 
 public override void initialize() {
-		PresenterSymbol_Geometry sea2d=this.gameObject.GetComponent<PresenterSymbol_Geometry>();
+		PresenterSymbol_Geometry geometry=this.gameObject.GetComponent<PresenterSymbol_Geometry>();
 		
-		if(sea2d!=null) {
-			sea2d.isSingle=isSingle;
-			sea2d.hasConstZ=hasConstZ;
-			sea2d.hasCollision=hasCollision;
-			sea2d.isShadow=isShadow;
-			sea2d.forceMirror=forceMirror;
+		if(geometry!=null) {
+			geometry.isSingle=isSingle;
+			geometry.hasConstZ=hasConstZ;
+			geometry.hasCollision=hasCollision;
+			geometry.isShadow=isShadow;
+			geometry.forceMirror=forceMirror;
 			}
 	}
 }

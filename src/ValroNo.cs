@@ -14,7 +14,7 @@ public class ValroNo : MonoBehaviour
 	// einige Felder 
 	public static Light Sunlight;
 	private static ValroNo INSTANCE;
-	private static EventHandler ca;
+	private static EventHandler mainloopHandlers;
 	private bool mouseOverMenu=false;
 	public Ba_Register registerBehaviour;
 	public IMenue menueBehaviour;
@@ -25,7 +25,7 @@ public class ValroNo : MonoBehaviour
 	public GUISkin skin;
 	public float nightVal=0.0f;
 	private bool ignoreCheckSaved=false;
-	private static EventHandler<MsgArgs1> cb;
+	private static EventHandler<MsgArgs1> nightHandlers;
 
 	public static Ba_Settings settings = new Ba_Settings();
 	public static Ba_Register.RegisterResult registerType=Ba_Register.RegisterResult.PLAYER;
@@ -92,10 +92,10 @@ public class ValroNo : MonoBehaviour
 	/// </summary>
 	public static event EventHandler mainloop{
 		add{
-			ca += value;
+			mainloopHandlers += value;
 		}
 		remove{
-			ca -= value;
+			mainloopHandlers -= value;
 		}
 	}
 	/// <summary>
@@ -277,10 +277,10 @@ public class ValroNo : MonoBehaviour
 	}
 	public static event EventHandler<MsgArgs1> setNightEvent{
 		add{
-			cb += value;
+			nightHandlers += value;
 		}
 		remove{
-			cb -= value;
+			nightHandlers -= value;
 		}
 	}
 	public static void reset(){
@@ -292,7 +292,7 @@ public class ValroNo : MonoBehaviour
 		Utils.ApplicationStatus.isSaved=false;
 		// Clearing the night listeners before set_Night means none of them receive the reset
 		// notification.
-		cb=null;
+		nightHandlers=null;
 		set_Night(false);
 	}
 	public static void set_Night(bool b){
@@ -310,10 +310,10 @@ public class ValroNo : MonoBehaviour
 		l.SetActiveRecursively(isNight);
 		l.active=true;
 		RenderSettings.ambientLight = isNight?Color.white*0.1f:Color.white*0.2f;
-		if(cb!=null)cb(null, new MsgArgs1(new object[]{isNight}));
+		if(nightHandlers!=null)nightHandlers(null, new MsgArgs1(new object[]{isNight}));
 	}
 	void Update(){
-		if(ca!=null)ca(this, new System.EventArgs());
+		if(mainloopHandlers!=null)mainloopHandlers(this, new System.EventArgs());
 	}
 	
 	void OnApplicationQuit(){
@@ -452,13 +452,13 @@ public class ValroNo : MonoBehaviour
 		//ptviewer.jar
 		System.IO.File.Copy( Application.dataPath+"\\panosource\\ptviewer.jar",System.IO.Path.GetDirectoryName(p)+"\\ptviewer.jar",true );
 		//_pano.htm
-		string abc = System.IO.File.ReadAllText(Application.dataPath+"\\panosource\\default.html" );
-		abc = abc.Replace("__pano__",System.IO.Path.GetFileName(p) );
-		abc = abc.Replace("__size__","width=\""+size.x+"\" height=\""+size.y+"\"" );
+		string html = System.IO.File.ReadAllText(Application.dataPath+"\\panosource\\default.html" );
+		html = html.Replace("__pano__",System.IO.Path.GetFileName(p) );
+		html = html.Replace("__size__","width=\""+size.x+"\" height=\""+size.y+"\"" );
 		// The page name is derived from the image path, so its extension must stay ".png" as
 		// forced in pano().
 		string pHtml= p.Replace(".png",".htm");
-		System.IO.File.WriteAllText(pHtml,abc );
+		System.IO.File.WriteAllText(pHtml,html );
 		menueBehaviour.setInvisible(false);
 		
 		navigationBehaviour.disable(false);

@@ -34,11 +34,11 @@ public class preStart : MonoBehaviour {
 		// Keeps this object alive across LoadLevel(1) so the coroutine can apply performance in
 		// the new scene.
 		DontDestroyOnLoad(this);
-		StartCoroutine(foo());
+		StartCoroutine(loadLevelAfterSplash());
 		
 	}
 
-	IEnumerator foo() {
+	IEnumerator loadLevelAfterSplash() {
 		yield return new WaitForSeconds(splashDuration);
 		
 		ci.ready = false;

@@ -53,10 +53,10 @@ public class UndoHandler<T> {
 			}
 		}
 	
-	public T getLevel(int num0) {
+	public T getLevel(int level) {
 		// Out-of-range levels return the default value instead of throwing.
-		if(num0>(stack.Count-1)||num0<0)  return default(T);
-		return stack[num0];	
+		if(level>(stack.Count-1)||level<0)  return default(T);
+		return stack[level];	
 	}
 
 }

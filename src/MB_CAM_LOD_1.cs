@@ -69,12 +69,12 @@ public class MB_CAM_LOD_1 : MonoBehaviour
   void Awake()
   {
     // Layers drawn by the background camera.
-    cullingMask = (1 << 15) |
-      (1 << 14) |
-      (1 << 12) |
-      (1 << 4) |      // water
-      (1 << 1) |
-      (1 << 0);
+    cullingMask = (1 << (int)Enums.Layers.LOD_1) |
+      (1 << (int)Enums.Layers.Terrain) |
+      (1 << (int)Enums.Layers.RaycheckForZ) |
+      (1 << (int)Enums.Layers.Water) |
+      (1 << (int)Enums.Layers.TransparentFX) |
+      (1 << (int)Enums.Layers.Default);
   }
 
   void OnDisable()

@@ -76,8 +76,9 @@ public class PresEditmode : MonoBehaviour
 
         UnityEngine.Debug.Log("----------------Start PresEditmode");
 
-        hitMask_buttonUp = (1 << 8) | (1 << 9);
-        hitMask_castSymbol = (1 << 0) | (1 << 4) | (1 << 12) | (1 << 14) | (1 << 18) | (1 << 21) | (1 << 22);
+        hitMask_buttonUp = (1 << (int)Layers.Preview_True) | (1 << (int)Layers.Preview_NonHit);
+        hitMask_castSymbol = (1 << (int)Layers.Default) | (1 << (int)Layers.Water) | (1 << (int)Layers.RaycheckForZ) | (1 << (int)Layers.Terrain)
+            | (1 << (int)Layers.Preview_False) | (1 << (int)Layers.RayCollider) | (1 << (int)Layers.LOD_0_MirrorOnGround);
         prevCam = GameObject.Find("PreviewCamera").camera;
 
         //init objects
@@ -156,7 +157,7 @@ public class PresEditmode : MonoBehaviour
 
             // Only layers 20 and 9 start a drag here; a hit on a "PreviewBlende" collider scrolls
             // instead of dragging.
-            if (Physics.Raycast(startDrag, out dragHit, 100, (1 << 20) | (1 << 9)))
+            if (Physics.Raycast(startDrag, out dragHit, 100, (1 << (int)Layers.ScrollPlane) | (1 << (int)Layers.Preview_NonHit)))
             {
 
                 // default Drag
@@ -214,7 +215,7 @@ public class PresEditmode : MonoBehaviour
             //------------------------------
             if (Physics.Raycast(ray, out dropHit, 3000, hitMask_buttonUp))
             {
-                if (dropHit.collider.gameObject.layer == 9)
+                if (dropHit.collider.gameObject.layer == (int)Layers.Preview_NonHit)
                 {
                     if (Input.GetMouseButtonUp(0))
                     {
@@ -333,7 +334,7 @@ public class PresEditmode : MonoBehaviour
         {
             Ray ray = prevCam.ScreenPointToRay(Input.mousePosition);
             RaycastHit hit;
-            if (Physics.Raycast(ray, out hit, 100, (1 << 9)))
+            if (Physics.Raycast(ray, out hit, 100, (1 << (int)Layers.Preview_NonHit)))
             {
                 if (hit.collider.gameObject.GetComponent<PresImagePlane>() != null)
                 {

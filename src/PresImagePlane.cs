@@ -86,7 +86,7 @@ public class PresImagePlane : APresenterObject, IPresRowable
 
         renderer.sharedMaterial = material;
         // Layer 9 is the one the editor raycasts for drag starts and image hover previews.
-        this.gameObject.layer = 9;
+        this.gameObject.layer = (int)Enums.Layers.Preview_NonHit;
         this.gameObject.tag = "imgPlane";
     }
 

@@ -303,7 +303,7 @@ public class PresenterObject_Geometry : APresenterObject, IDropable
         Vector3 direction = transform.inverse.MultiplyVector(ray.direction);
         ray = new Ray(origin, direction);
         symbolObject.getSymbol().setPreviewLayer(Layers.Preview_True);
-        Physics.Raycast(ray, out dropHit, 3000f, 256);
+        Physics.Raycast(ray, out dropHit, 3000f, 1 << (int)Layers.Preview_True);
         symbolObject.getSymbol().setPreviewLayer(Layers.Preview_False);
         return id;
     }

@@ -517,7 +517,7 @@ public class PresenterSymbol : MonoBehaviour
 						// The chair's middle vertices are pulled to that depth.
 						Ray ray = new Ray(bounds.center + (Vector3.forward * 2) + SymbolCollectionTransform.position, Vector3.back);
 						RaycastHit hit;
-						if (Physics.Raycast(ray, out hit, 4, 256))
+						if (Physics.Raycast(ray, out hit, 4, 1 << (int)Enums.Layers.Preview_True))
 						{
 							if (verts[i].z > bounds.min.z && verts[i].z < bounds.max.z)
 							{
@@ -584,7 +584,7 @@ public class PresenterSymbol : MonoBehaviour
 		cam.farClipPlane = size.z + near;
 		cam.enabled = false;
 		cam.orthographic = true;
-		cam.cullingMask = 256;
+		cam.cullingMask = 1 << (int)Enums.Layers.Preview_True;
 		cam.backgroundColor = new Color(0.5f, 0.5f, 0.5f, 0);
 		cam.clearFlags = CameraClearFlags.SolidColor;
 		cam.targetTexture = rt;

@@ -102,7 +102,7 @@ public class PresenterSymbolObject : APresenterSymbolObject
 				meshMatDic.Add(meshes, material.Base_Material);
 				MirrorReflection MirrorReflectionScript = GameObject.Find("Ground").GetComponent<MirrorReflection>();
 				// Adds layer 15 to the ground reflection mask.
-				MirrorReflectionScript.m_ReflectLayers = MirrorReflectionScript.m_ReflectLayers | (1 << 15);
+				MirrorReflectionScript.m_ReflectLayers = MirrorReflectionScript.m_ReflectLayers | (1 << (int) Enums.Layers.LOD_1);
 			}
 
 			Matrix4x4 offset = Matrix4x4.identity;
@@ -283,7 +283,7 @@ public class PresenterSymbolObject : APresenterSymbolObject
 			// Steps down through every stacked surface on layer 12 within 2 units; each hit adds
 			// that surface's height offset, and the origin moves 0.001 below the hit so the same
 			// collider is not hit again.
-			while (Physics.Raycast(ray, out hit, 2f, 1 << 12))
+			while (Physics.Raycast(ray, out hit, 2f, 1 << (int) Enums.Layers.RaycheckForZ))
 			{
 				ray.origin = hit.point + new Vector3(0, -.001f, 0);
 				var PO_Geo = hit.collider.gameObject.GetComponent<PresenterObject_Geometry>();
@@ -603,7 +603,7 @@ public class PresenterSymbolObject : APresenterSymbolObject
 					// picks mesh 0 or the mirrored mesh 1, so mirror values must stay 0 or 1 for
 					// this indexing to hold.
 					Graphics.DrawMesh(meshMatPair.Key[mirrorValues[i]],
-						transforms[i] * Matrix4x4.Scale(scaleVecs[i]), meshMatPair.Value, 16, cam);
+						transforms[i] * Matrix4x4.Scale(scaleVecs[i]), meshMatPair.Value, (int) Enums.Layers.LOD_0, cam);
 				}
 			}
 		}

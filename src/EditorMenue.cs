@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Utils;
 using static MB_DragNDrop;
+using static FilesMenue.FileMenueSettings;
 using Enums;
 
 public class EditorMenue : MonoBehaviour, IMenue
@@ -108,7 +109,7 @@ public class EditorMenue : MonoBehaviour, IMenue
                 // file menu in silent mode. After that, buttonClick never goes back below 0.
                 if (buttonClick < 0)
                 {
-                    fm.run(true, 7, "_silentMode_");
+                    fm.run(true, (int)setting.textures, "_silentMode_");
                     buttonClick = 1;
                 }
             }
@@ -119,20 +120,20 @@ public class EditorMenue : MonoBehaviour, IMenue
                     // The first click on an unselected button only selects it silently. A second
                     // click on the already selected button opens the real dialog.
                     if (buttonClick == 1)
-                        this.fm.run(true, 7, "Texture");
+                        this.fm.run(true, (int)setting.textures, "Texture");
                     else
                     {
-                        this.fm.run(true, 7, "_silentMode_");
+                        this.fm.run(true, (int)setting.textures, "_silentMode_");
                         buttonClick = 1;
                     }
                 }
                 if (GUILayout.Button(Ba_TextFromCSV.getMsgText("Logo"), buttonstyle[buttonClick == 2 ? 0 : 1]))
                 {
                     if (buttonClick == 2)
-                        this.fm.run(true, 8, "Logo");
+                        this.fm.run(true, (int)setting.images, "Logo");
                     else
                     {
-                        this.fm.run(true, 8, "_silentMode_");
+                        this.fm.run(true, (int)setting.images, "_silentMode_");
                         buttonClick = 2;
                     }
                 }
@@ -159,7 +160,7 @@ public class EditorMenue : MonoBehaviour, IMenue
 					GUILayout.BeginVertical();
 						if (GUILayout.Button(Ba_TextFromCSV.getMsgText("open")))
 						{
-							this.fm.run(true, 0, "open");
+							this.fm.run(true, (int)setting.open, "open");
 						}
                         if (GUILayout.Button(Ba_TextFromCSV.getMsgText("save")))
                         {
@@ -168,15 +169,15 @@ public class EditorMenue : MonoBehaviour, IMenue
                         }
 						if (GUILayout.Button(Ba_TextFromCSV.getMsgText("saveAs")))
 						{
-							this.fm.run(true, 1, "save");
+							this.fm.run(true, (int)setting.save, "save");
 						}
 						if (GUILayout.Button(Ba_TextFromCSV.getMsgText("importStyle")))
 						{
-							this.fm.run(true, 4, "importStyle");
+							this.fm.run(true, (int)setting.importStyle, "importStyle");
 						}
 						if (GUILayout.Button(Ba_TextFromCSV.getMsgText("exportStyle")))
 						{
-							this.fm.run(true, 5, "exportStyle");
+							this.fm.run(true, (int)setting.exportStyle, "exportStyle");
 						}
 						if (GUILayout.Button(Ba_TextFromCSV.getMsgText("publish")))
 						{
@@ -193,15 +194,15 @@ public class EditorMenue : MonoBehaviour, IMenue
 					GUILayout.BeginVertical();
 						if (GUILayout.Button(Ba_TextFromCSV.getMsgText("player")))
 						{
-							this.fm.run(true, 2, "player");
+							this.fm.run(true, (int)setting.player, "player");
 						}
 						if (GUILayout.Button(Ba_TextFromCSV.getMsgText("screenshot")))
 						{
-							this.fm.run(true, 3, "screenshot");
+							this.fm.run(true, (int)setting.screenshot, "screenshot");
 						}
 						if (GUILayout.Button(Ba_TextFromCSV.getMsgText("pano")))
 						{
-							this.fm.run(true, 6, "pano");
+							this.fm.run(true, (int)setting.pano, "pano");
 						}
 						if (GUILayout.Button(Ba_TextFromCSV.getMsgText("back")))
 						{
@@ -215,7 +216,7 @@ public class EditorMenue : MonoBehaviour, IMenue
 					GUILayout.BeginVertical();
 					if (GUILayout.Button(Ba_TextFromCSV.getMsgText("open")))
 					{
-						this.fm.run(true, 0, "open");
+						this.fm.run(true, (int)setting.open, "open");
 					}
                     break;
 				}

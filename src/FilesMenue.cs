@@ -81,15 +81,15 @@ public class FilesMenue : MenueWindow_abstract
   internal string stringToEdit = "";
   internal void run(bool show, int mode, string _titel)
   {
-    path = modesTable[mode][4] as string;
-    stringToEdit = Path.GetFileNameWithoutExtension(modesTable[mode][5] as string);
-    ext = modesTable[mode][3] as string;
+    path = modesTable[mode][(int)FileMenueSettings.feature.path] as string;
+    stringToEdit = Path.GetFileNameWithoutExtension(modesTable[mode][(int)FileMenueSettings.feature.filename] as string);
+    ext = modesTable[mode][(int)FileMenueSettings.feature.extension] as string;
     this.mode = mode;
     // "_silentMode_" confirms at once with the stored path and name and draws no window.
     if (_titel == "_silentMode_")
     {
-      if (modesTable[mode][1] != null)
-        toggle = (bool)modesTable[mode][1];
+      if (modesTable[mode][(int)FileMenueSettings.feature.toggle] != null)
+        toggle = (bool)modesTable[mode][(int)FileMenueSettings.feature.toggle];
       lastMode = mode;
       setOK();
       return;
@@ -111,7 +111,7 @@ public class FilesMenue : MenueWindow_abstract
 
     // Modes 7 and up, textures, images and geometrie, pick folders, so file names are dimmed and
     // the list is shorter.
-    if (mode >= 7)
+    if (mode >= (int)FileMenueSettings.setting.textures)
       skin.customStyles[1].normal.textColor = new Color(1.0f, 1.0f, 1.0f, 0.4f);
     else
       skin.customStyles[1].normal.textColor = new Color(1.0f, 1.0f, 1.0f, 0.8f);
@@ -141,21 +141,21 @@ public class FilesMenue : MenueWindow_abstract
     // fullpath starts null, which is not "", so the browser shows before the first pick.
     if (fullpath != "")
     {
-      if (mode >= 7)
+      if (mode >= (int)FileMenueSettings.setting.textures)
         filebrowser.run(skin, 200, 240);
       else
         filebrowser.run(skin, 260, 240);
       GUILayout.BeginVertical();
       stringToEdit = GUILayout.TextField(stringToEdit);
       GUILayout.BeginHorizontal();
-      if (GUILayout.Button(Ba_TextFromCSV.getMsgText((string)modesTable[mode][0])))
+      if (GUILayout.Button(Ba_TextFromCSV.getMsgText((string)modesTable[mode][(int)FileMenueSettings.feature.buttonText])))
         setOK();
       if (GUILayout.Button(Ba_TextFromCSV.getMsgText("cancel")))
         close();
       GUILayout.EndHorizontal();
 
       // Rows whose toggle value is null have no toggle, and the label is then not looked up.
-      string s1 = modesTable[mode][1] != null ? Ba_TextFromCSV.getMsgText((string)modesTable[mode][2]) : "";
+      string s1 = modesTable[mode][(int)FileMenueSettings.feature.toggle] != null ? Ba_TextFromCSV.getMsgText((string)modesTable[mode][(int)FileMenueSettings.feature.toggleText]) : "";
       if (s1.Length > 0)
         toggle = GUILayout.Toggle(toggle, s1);
     }
@@ -164,10 +164,10 @@ public class FilesMenue : MenueWindow_abstract
 
   private void setFileBrowser()
   {
-    filebrowser.setCurrentDirectory(modesTable[mode][4] as string);
-    filebrowser.filePattern = modesTable[mode][3] as string;
+    filebrowser.setCurrentDirectory(modesTable[mode][(int)FileMenueSettings.feature.path] as string);
+    filebrowser.filePattern = modesTable[mode][(int)FileMenueSettings.feature.extension] as string;
     // Modes 7 and up browse folders only.
-    filebrowser.mode = mode >= 7 ? FileSystemBrowser.modes.DIRECTORIES_ONLY : FileSystemBrowser.modes.FILES_AND_DIRECTORIES;
+    filebrowser.mode = mode >= (int)FileMenueSettings.setting.textures ? FileSystemBrowser.modes.DIRECTORIES_ONLY : FileSystemBrowser.modes.FILES_AND_DIRECTORIES;
     filebrowser.SelectionChanged -= HandleFilebrowserSelectionChanged;
     filebrowser.SelectionChanged += new EventHandler<MsgArgs1>(HandleFilebrowserSelectionChanged);
   }
@@ -185,7 +185,7 @@ public class FilesMenue : MenueWindow_abstract
     // rows; for open the save path also follows.
     switch (mode)
     {
-      case 1:
+      case (int)FileMenueSettings.setting.save:
         if (!checkFile("saveAs"))
           return;
         settings.setRecentlyOpenFile(Path.GetFullPath(path + "/" + stringToEdit + ext));
@@ -195,7 +195,7 @@ public class FilesMenue : MenueWindow_abstract
         modesTable[(int)FileMenueSettings.setting.pano][(int)FileMenueSettings.feature.filename] = stringToEdit;
         modesTable[(int)FileMenueSettings.setting.exportStyle][(int)FileMenueSettings.feature.filename] = stringToEdit;
         break;
-      case 0:
+      case (int)FileMenueSettings.setting.open:
         if (!checkFile("open"))
           return;
         settings.setRecentlyOpenFile(Path.GetFullPath(path + "/" + stringToEdit + ext));
@@ -311,7 +311,7 @@ public class FilesMenue : MenueWindow_abstract
   internal string getLastOpen()
   {
     // Uses the open row's path and name with the project extension.
-    return (string)modesTable[0][4] + "\\" + (string)modesTable[0][5] + ".prs";
+    return (string)modesTable[(int)FileMenueSettings.setting.open][(int)FileMenueSettings.feature.path] + "\\" + (string)modesTable[(int)FileMenueSettings.setting.open][(int)FileMenueSettings.feature.filename] + ".prs";
   }
 
   public class FileMenueSettings : Ba_Settings

@@ -45,12 +45,12 @@ public class PlayerMenue : MonoBehaviour, IMenue
             if (GUI.Button(new Rect(Screen.width - 100, 0,100,20),Ba_TextFromCSV.getMsgText("viewpoints"))) {
                 // The payload layout is a code, a key, an empty string and false; listeners read
                 // it by position.
-                args1.ret= new object[] {10,"viewpoints","",false};
+                args1.ret= new object[] {(int)Enums.Functions.VIEWPOINTS,"viewpoints","",false};
 
             }
 
             if (GUI.Button(new Rect(Screen.width - 205, 0,100,20),Ba_TextFromCSV.getMsgText("Night/Day"))) {
-                args1.ret= new object[] {12,"night/day","",false};
+                args1.ret= new object[] {(int)Enums.Functions.NIGHT_DAY,"night/day","",false};
 
             }
         }

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System;
 using Utils;
+using static FilesMenue.FileMenueSettings;
 
 /// <summary>
 /// Klasse verfügt über einen singleton Mechanismus für Zugriff von außen.
@@ -231,46 +232,46 @@ public class ValroNo : MonoBehaviour
 		// Backslashes are turned into slashes so the joined path is uniform on every platform.
 		string p = path.Replace("\\","/")+"/"+filename;
 		switch(menunr){
-		case 0:
+		case (int)setting.open:
 			openFile.openFile(p);
 			Ba_Debug.Log(p+" Errorcode: "+openFile.getErrorCode());
 			break;
-		case 1:
+		case (int)setting.save:
 			Ba_Save_scene.saveAs(p);
 			break;
-		case 2:
+		case (int)setting.player:
 			getplayerLibBeh().init (p,on_off);
 			break;
-		case 3:
+		case (int)setting.screenshot:
 			screenshot(p,on_off);
 			break;
-		case 4:
+		case (int)setting.importStyle:
 			ColorTable.resetMaterials();
 			StartCoroutine(((Ba_Open_prs)getopenFileBeh()).updateSymboleProps(p));
 			break;
-		case 5:
+		case (int)setting.exportStyle:
 			Ba_Save_scene.writeBin(p);
 			break;
-		case 6:
+		case (int)setting.pano:
 			pano(p,on_off);
 			break;
-		case 7:
+		case (int)setting.textures:
 			// The image row commands pass only the folder, not the file name.
 			editBehaviour.setImgageRow(0,path,on_off,Enums.Functions.SET_TEXTURE);
 			break;
-		case 8:
+		case (int)setting.images:
 			editBehaviour.setImgageRow(0,path,on_off,Enums.Functions.SET_SPECIAL);
 			break;
-		case 9:
+		case (int)setting.geometrie:
 			editBehaviour.setImgageRow(2,path,on_off,Enums.Functions.SET_SYMBOL);
 			break;
-		case 10:
+		case (int)Enums.Functions.VIEWPOINTS:
 			navigationBehaviour.setData(new object[]{"next"});
 			break;
-		case 11:
+		case (int)Enums.Functions.EDIT_MODE:
 			editBehaviour.enable(on_off);
 			break;
-		case 12:
+		case (int)Enums.Functions.NIGHT_DAY:
 			set_Night(!isNight);
 			break;
 		}

@@ -13,8 +13,6 @@ public class Billboard1 : APresenterSymbolScript {
     }
     public void Start()
     {
-        int i;
-        bool a = true;
     }
     /**
      * @link http://forum.unity3d.com/threads/make-billboards-axis-aligned-using-shader.142879/#post-2031396

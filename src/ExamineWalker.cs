@@ -308,7 +308,6 @@ public class ExamineWalker : MonoBehaviour, INavigation
         yield return new WaitForEndOfFrame();
 		Vector3 newPos = new Vector3(vp[0], vp[1], vp[2]);
         Quaternion newRotX = Quaternion.AngleAxis(vp[3], Vector3.up);
-        Quaternion newRotY = Quaternion.Euler(vp[4], 0, 0);
         Vector3 newCamPos = new Vector3(0,0,vp[5]);
 			
         // The heading is replaced at once even when animated, since Update rebuilds localRotation

@@ -101,19 +101,16 @@ public class PlayerLib : MonoBehaviour
             ValroNo.getopenFileBeh();
 
 
-            foreach (var sName in Ba_Open_prs.assetBundles.Keys)
+            foreach (string sName in Ba_Open_prs.assetBundles.Keys)
             {
-                string stName = sName;
-
-                if (!symbList.Contains(name)) symbList.Add(stName);
+                if (!symbList.Contains(name)) symbList.Add(sName);
             }
 
             // add all used Materials
-            foreach (string gameObjName in ColorTable.matAssets.Keys)
+            foreach (string matName in ColorTable.matAssets.Keys)
             {
-                string sName = gameObjName;
-                if (!symbList.Contains(sName))
-                    symbList.Add(ApplicationStatus.DataPath + "\\Materials\\" + sName + ".unity3d");
+                if (!symbList.Contains(matName))
+                    symbList.Add(ApplicationStatus.DataPath + "\\Materials\\" + matName + ".unity3d");
             }
             // ------------------ for player
             symbList.Add(new FileInfo(binfile).FullName);
@@ -126,8 +123,7 @@ public class PlayerLib : MonoBehaviour
             string s = "";
             foreach (string sName in symbList)
             {
-                string stName = sName;
-                s = s + stName + "\r\n";
+                s = s + sName + "\r\n";
             }
             File.WriteAllText(listfile, s);
 

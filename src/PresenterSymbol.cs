@@ -332,10 +332,8 @@ public class PresenterSymbol : MonoBehaviour
 
 		if (lodMeshes != null)
 		{
-			Mesh m;
-			foreach (Mesh key in lodMeshes.Keys)
+			foreach (Mesh m in lodMeshes.Keys)
 			{
-				m = key;
 				DestroyImmediate(m, true);
 				DestroyImmediate(lodMeshes[m], true);
 			}
@@ -344,10 +342,8 @@ public class PresenterSymbol : MonoBehaviour
 
 		if (rayMeshes != null)
 		{
-			Mesh m;
-			foreach (Mesh key in rayMeshes.Keys)
+			foreach (Mesh m in rayMeshes.Keys)
 			{
-				m = key;
 				DestroyImmediate(m, true);
 				DestroyImmediate(rayMeshes[m], true);
 			}

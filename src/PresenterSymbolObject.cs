@@ -217,9 +217,8 @@ public class PresenterSymbolObject : APresenterSymbolObject
 		if (usedLOD > 0 || meshMatDic.Count > 0)
 		{
 			Dictionary<Mesh, Material> lodMats = ps.getLoDMeshes();
-			foreach (Mesh lodmesh in lodMats.Keys)
+			foreach (Mesh m in lodMats.Keys)
 			{
-				Mesh m = lodmesh;
 				GameObject[] go = createGO(m, lodMats[m], transforms, mirrorValues, 65000);
 				for (int i = 0; i < go.Length; i++)
 					go[i].layer = (int) Enums.Layers.LOD_0;
@@ -228,9 +227,8 @@ public class PresenterSymbolObject : APresenterSymbolObject
 		if (ps.useRay)
 		{
 			Dictionary<Mesh, Material> rayMats = ps.getRayMeshes();
-			foreach (Mesh lodmesh in rayMats.Keys)
+			foreach (Mesh m in rayMats.Keys)
 			{
-				Mesh m = lodmesh;
 				GameObject[] go = createGO(m, rayMats[m], transforms, mirrorValues, 65000);
 				for (int i = 0; i < go.Length; i++)
 				{
